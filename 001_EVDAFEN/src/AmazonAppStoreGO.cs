@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component with no members of its own.
+/// </summary>
+public class AmazonAppStoreGO : MonoBehaviour {
+
+    public AmazonAppStoreGO() {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum VungleGender
+{
+    /// <summary>
+    /// None is -1, so the default value 0 is Male, not None.
+    /// </summary>
+    None = -1,
+    Male = 0,
+    Female = 1
+}

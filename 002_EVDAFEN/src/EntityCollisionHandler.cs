@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no state or behaviour yet.
+/// </summary>
+public class EntityCollisionHandler
+{
+    public EntityCollisionHandler()
+    {
+
+    }
+
+}

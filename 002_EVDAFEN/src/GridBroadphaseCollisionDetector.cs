@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no state or behaviour yet.
+/// </summary>
+public class GridBroadPhaseCollisionDetector
+{
+	public GridBroadPhaseCollisionDetector()
+	{
+        
+	}
+}

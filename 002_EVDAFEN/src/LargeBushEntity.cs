@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no behaviour beyond Entity.
+/// </summary>
+public class LargeBushEntity : Entity {
+
+}
