@@ -1,6 +1,5 @@
 using Vectrosity;
 using UnityEngine;
-using EVDAFEN.CMS;
 
 /// <summary>
 /// Calibration screen.

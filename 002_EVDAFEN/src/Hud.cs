@@ -402,7 +402,7 @@ public class Hud : MonoBehaviour
 					Pause();
 			}				
 			
-			if( Input.GetKeyUp(KeyCode.MenuKey) || (Input.GetKeyUp(KeyCode.Escape) ) )
+			if( Input.GetKeyUp(KeyCode.Menu) || (Input.GetKeyUp(KeyCode.Escape) ) )
 				Pause();
 			
 			if(lifeOrbScale>1) {

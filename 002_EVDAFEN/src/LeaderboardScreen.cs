@@ -89,7 +89,7 @@ public class LeaderboardScreen : MonoBehaviour {
 
     // Without extended levels, the list stops one level short of the vertical pack's maximum.
     if (!BuildSettings.Current.ExtendedLevelsEnabled) {
-      levelCount = UserSettings.I.GetPackMaxLevel(LevelPack.VerticalWorlds) - 1;
+      levelCount = UserSettings.I.GetPackMaxLevel(LevelPack.Original) - 1;
     }
     
     for(int i = 0; i < levelCount; i++) {

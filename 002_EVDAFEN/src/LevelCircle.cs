@@ -96,7 +96,7 @@ public class LevelCircle : MonoBehaviour
     
     Debug.Log("SelectCount " + selected.Count + " " + Pack);
     
-    if(Pack == LevelPack.VerticalWorlds) {
+    if(Pack == LevelPack.Original) {
       // Background20 shows only once the whole vertical pack can be selected.
       transform.FindChild("Background20").gameObject.SetActive(UserSettings.I.GetMaxSelectableLevel(Pack) >= UserSettings.I.GetPackMaxLevel(Pack));
     }
@@ -145,7 +145,7 @@ public class LevelCircle : MonoBehaviour
     int minLevel = userSettings.GetPackMinLevel(pack);
     int maxLevel = userSettings.GetPackMaxLevel(pack);
     // The extended pack's last level is left out here, so its active state is never changed.
-    if (pack == LevelPack.VerticalWorldsExtended) {
+    if (pack == LevelPack.Extended) {
       maxLevel = maxLevel - 1;
     }
     int maxSelectableLevel = userSettings.GetMaxSelectableLevel(pack);

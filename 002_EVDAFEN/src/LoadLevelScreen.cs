@@ -52,7 +52,7 @@ public class LoadLevelScreen : MonoBehaviour
 		this.title.GetComponentInChildren<SimpleText>().SetStringID("LOADING");
 		this.levelName.GetComponentInChildren<SimpleText>().SetText(LoadLevelScreen.GetLevelName(LoadLevelScreen.LevelToLoad));
 		// Only one of the two circles stays active, picked by the level's pack.
-		if (UserSettings.I.GetPackFromLevelNum(LoadLevelScreen.LevelToLoad) == LevelPack.Iridis)
+		if (UserSettings.I.GetPackFromLevelNum(LoadLevelScreen.LevelToLoad) == LevelPack.Original)
 		{
 			this.levelCircle.GetComponent<LevelCircle>().SelectLevel(LoadLevelScreen.LevelToLoad);
 			this.levelCircleExtended.SetActive(false);

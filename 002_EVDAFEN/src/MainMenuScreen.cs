@@ -207,10 +207,10 @@ public class MainMenuScreen : MonoBehaviour
 		}
 		UserSettings.I.ResetHighestPlayedLevel();
 		// Each pack's last-selected and max-selectable level go back to that pack's first level.
-		UserSettings.I.SetLastSelectedLevel(UserSettings.I.GetPackMinLevel(LevelPack.Iridis));
-		UserSettings.I.SetLastSelectedLevel(UserSettings.I.GetPackMinLevel(LevelPack.NebulaRacer));
-		UserSettings.I.SetMaxSelectableLevel(UserSettings.I.GetPackMinLevel(LevelPack.Iridis));
-		UserSettings.I.SetMaxSelectableLevel(UserSettings.I.GetPackMinLevel(LevelPack.NebulaRacer));
+		UserSettings.I.SetLastSelectedLevel(UserSettings.I.GetPackMinLevel(LevelPack.Original));
+		UserSettings.I.SetLastSelectedLevel(UserSettings.I.GetPackMinLevel(LevelPack.Extended));
+		UserSettings.I.SetMaxSelectableLevel(UserSettings.I.GetPackMinLevel(LevelPack.Original));
+		UserSettings.I.SetMaxSelectableLevel(UserSettings.I.GetPackMinLevel(LevelPack.Extended));
 		LocalLeaderboard.ResetLeaderboards();
 		LoadLevelScreen.LevelToLoad = 1;
 		base.StartCoroutine(this.LoadLevel("LoadLevel"));

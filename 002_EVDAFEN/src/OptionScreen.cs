@@ -29,7 +29,7 @@ public class OptionScreen : IngameOptionScreen
 	{
 		base.Start();
 		this.FlipperDifficulty.GetComponent<FlipperButton>().Init(UserSettings.I.expert, "EXPERT", "NORMAL", "DIFFICULTY");
-		this.FlipperDifficulty.GetComponent<FlipperButton>().EventValueChanged += new FlipperButton.HandlerDelegate(this.OnDifficultyValueChanged);
+		this.FlipperDifficulty.GetComponent<FlipperButton>().EventValueChanged += new FlipperButton.HandlerDelegate(OnDifficultyValueChanged);
 		this.UpdateFacebookButton();
 	}
 

@@ -189,7 +189,7 @@ public class SolmeLioMetrics
 	private static void AppendStandardParameters(ref Dictionary<string, string> data)
 	{
 		data["isPayingUser"] = UserSettings.I.GetIsPayingUser().ToString();
-		data["highestPlayedLevel"] = UserSettings.I.GetHighestPlayedLevel().ToString();
+		data["highestPlayedLevel"] = UserSettings.I.GetHighestPlayedLevel(UserSettings.I.GetCurrentPack()).ToString();
 		data["timesPlayed"] = UserSettings.I.GetSegmentedTimesPlayed();
 		data["connectedToFacebook"] = SolmeLioFacebook.IsLoggedIn.ToString();
 		data["isExpert"] = UserSettings.I.expert.ToString();
@@ -280,7 +280,7 @@ public class SolmeLioMetrics
 	public static void BoughtIAP(string pProductID)
 	{
 		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		dictionary["highestPlayedLevel"] = UserSettings.I.GetHighestPlayedLevel().ToString();
+		dictionary["highestPlayedLevel"] = UserSettings.I.GetHighestPlayedLevel(UserSettings.I.GetCurrentPack()).ToString();
 		dictionary["tier"] = SolmeLioStore.GetPriceTier(pProductID).ToString();
 		AppendStandardParameters(ref dictionary);
 		// The product ID becomes part of the event name, giving a separate event per product.

@@ -130,7 +130,7 @@ public class SpheroAccelerometer : MonoBehaviour
 
     void OnApplicationPause(bool pause) {
         // Skips teardown when an ad briefly leaves the app, keeping the robot connected.
-        if (SolmeLioAds.IsAboutToLeaveAppAndComeBack) return;
+        if (SolmeLioAds.IsShowingOrAboutToShowAds) return;
         if(pause == true) {
             if(ObservingDataStreaming) {
                 SpheroDeviceMessenger.SharedInstance.NotificationReceived -= ReceiveNotificationMessage;

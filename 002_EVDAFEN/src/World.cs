@@ -285,18 +285,18 @@ public class World : MonoBehaviour
         if (UserSettings.I.GetIsPayingUser() == false && HasSeenAdThisTime == false)
         {
             SolmeLioAds.AdAction action = SolmeLioAds.GetShowAdBeforePlayingLevel(LevelNum);
-            Debug.Log("Try " + action + " level " + LevelNum + " highest: " + UserSettings.I.GetHighestPlayedLevel(LevelPack.SolmeLio_EP1_Free) + " : " + UserSettings.I.GetHighestPlayedLevel(LevelPack.SolmeLio_VGRL));
+            Debug.Log("Try " + action + " level " + LevelNum + " highest: " + UserSettings.I.GetHighestPlayedLevel(LevelPack.Original) + " : " + UserSettings.I.GetHighestPlayedLevel(LevelPack.Extended));
 
             switch (action)
             {
-                case SolmeLioAds.AdAction.CHARTBOOST_SHOW:
-                case SolmeLioAds.AdAction.CHARTBOOST_SHOW_FORCED:
+                case SolmeLioAds.AdAction.ShowAdSkippable:
+                case SolmeLioAds.AdAction.ShowAdForced:
                     UserSettings.I.SetHighestPlayedLevel(LevelNum);
                     // Vungle is tried first even for the ChartBoost actions; ChartBoost is the
                     // fallback.
                     if (SolmeLioAds.Vungle.isVideoAvailable())
                     {
-                        if (action == SolmeLioAds.AdAction.CHARTBOOST_SHOW) {
+                        if (action == SolmeLioAds.AdAction.ShowAdSkippable) {
                             SolmeLioMetrics.StartScreen(SolmeLioMetrics.Screens.InterstitialAd);
                         } else {
                             SolmeLioMetrics.StartScreen(SolmeLioMetrics.Screens.ForcedAd);
@@ -306,12 +306,12 @@ public class World : MonoBehaviour
                         SolmeLioAds.Vungle.AdEnd += VungleWasViewed;
                         // The argument is true for the regular action and false for the forced
                         // one.
-                        SolmeLioAds.Vungle.displayIncentivizedAdvert(action == SolmeLioAds.AdAction.CHARTBOOST_SHOW);
+                        SolmeLioAds.Vungle.displayIncentivizedAdvert(action == SolmeLioAds.AdAction.ShowAdSkippable);
                         return;
                     }
                     else if (SolmeLioAds.ChartBoost.HasPreparedAd("BeforeNewLevel" + levelNum, EVDAFEN.AdManager.AdType.Interstitial))
                     {
-                        if (action == SolmeLioAds.AdAction.CHARTBOOST_SHOW) {
+                        if (action == SolmeLioAds.AdAction.ShowAdSkippable) {
                             SolmeLioMetrics.StartScreen(SolmeLioMetrics.Screens.InterstitialAd);
                         } else {
                             SolmeLioMetrics.StartScreen(SolmeLioMetrics.Screens.ForcedAd);
@@ -325,7 +325,7 @@ public class World : MonoBehaviour
                         Debug.Log("There was no ChartBoost ad to show " + SolmeLioAds.ChartBoost);
                     }
                     break;
-                case SolmeLioAds.AdAction.SHOW_BUY_REMOVE_ADS:
+                case SolmeLioAds.AdAction.ShowRemoveAds:
                     // Reveals the scene under the offer and pauses it. The full fade-in comes
                     // later, from RemoveAdsWasViewed.
                     fade.FadeIn(0.5f);

@@ -11,7 +11,7 @@ namespace EVDAFEN {
 
     /// <summary>
     /// Base class for store back ends. It raises purchase events and keeps a per-product purchase
-    /// count in PersistentStorage.
+    /// count in a persistent StorageUnit.
     /// </summary>
     public abstract class PurchaseManager {
         public delegate void PostPurchaseSuccessHandler(string pProductId, int pQuantity, string pTransactionId);
@@ -32,7 +32,7 @@ namespace EVDAFEN {
         /// <summary>
         /// All purchase records are stored under this storage key, one entry per product id.
         /// </summary>
-        PersistentStorage _historyStorage = new PersistentStorage("ufugapurchases");
+        StorageUnit _historyStorage = new StorageUnit("ufugapurchases", true);
         protected Dictionary<string, PurchaseItem> _purchaseHistory;
 
         /// <summary>

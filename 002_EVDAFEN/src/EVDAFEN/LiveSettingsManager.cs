@@ -84,7 +84,7 @@ namespace EVDAFEN
 
 		public void DeleteLocalData()
 		{
-			LocalStorage persistent = qualeVex.Storage.persistent;
+			StorageUnit persistent = qualeVex.Storage.persistent;
 			string key = "liveSettings";
 			persistent.Delete(key);
 		}
@@ -220,7 +220,7 @@ namespace EVDAFEN
 		{
 			SimpleJSerializer simpleJSerializer = new SimpleJSerializer(JValue.EmptyObject, SimpleJSerializer.SerializationMode.Encode);
 			Serialize(simpleJSerializer);
-			LocalStorage persistent = qualeVex.Storage.persistent;
+			StorageUnit persistent = qualeVex.Storage.persistent;
 			string key = "liveSettings";
 			object value = simpleJSerializer.Object.Encode(JValue.EncodeMode.Json);
 			persistent.Set(key, value);
