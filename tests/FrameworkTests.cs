@@ -30,11 +30,7 @@ namespace EVDAFEN.Tests
             s.SetUserName("ACE");
             s.SetHasShownYouAreGood(true);
             s.SetString("free", "text");
-            PlayerPrefs.Save();
-
-            PlayerPrefs.Reload();
-            Storage.persistent = new StorageUnit("persistent", true);
-            UserSettings again = new UserSettings();
+            UserSettings again = SettingsAfterRestart();
 
             Assert.Equal(2, again.GetLevelStar(3, false));
             Assert.Equal(3, again.GetLevelStar(3, true));

@@ -40,10 +40,48 @@ namespace EVDAFEN.Tests
             }
         }
 
+        /// <summary>
+        /// The user settings as the next run of the program finds them in the saved preferences.
+        /// </summary>
+        protected static UserSettings SettingsAfterRestart()
+        {
+            PlayerPrefs.Save();
+            PlayerPrefs.Reload();
+            StorageUnit running = Storage.persistent;
+            Storage.persistent = new StorageUnit("persistent", true);
+            try { return new UserSettings(); }
+            finally { Storage.persistent = running; }
+        }
+
         public virtual void Dispose()
         {
             Engine.Reset();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
+    }
+}
+
+namespace EVDAFEN.Tests
+{
+    /// <summary>
+    /// Drives the game as the player does: from the main menu, with typed commands.
+    /// </summary>
+    public abstract class PlayerTest : EngineTest
+    {
+        protected PlayerTest()
+        {
+            UnityEngine.Application.systemLanguage = UnityEngine.SystemLanguage.English;
+            Language.SetLanguage(UnityEngine.SystemLanguage.English);
+            global::Player.Program.Start();
+        }
+
+        protected static void Do(params string[] commands)
+        {
+            foreach (string command in commands) global::Player.Program.Execute(command);
+        }
+
+        protected static string Screen { get { return global::Player.Program.Look(); } }
+
+        protected static string Scene { get { return UnityEngine.Application.loadedLevelName; } }
     }
 }

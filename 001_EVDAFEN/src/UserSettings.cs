@@ -279,7 +279,9 @@ public class UserSettings {
 	}
 	
 	public void ResetHighestPlayedLevel(){
-		settings.Set("HighestPlayedLevel", 0, true);
+		foreach(LevelPack pack in Enum.GetValues(typeof(LevelPack))){
+			settings.Set("HighestPlayedLevel" + pack.ToString(), GetPackMinLevel(pack) - 1, true);
+		}
 	}
 	
 	public int GetMaxSelectableLevel(LevelPack pack){	

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using UnityEngine;
+
+namespace Player
+{
+    /// <summary>
+    /// The Unity player's part: builds each scene the game loads, runs frames of simulated time and
+    /// turns typed commands into input. Starts at the main menu.
+    /// </summary>
+    public static class Program
+    {
+        public const float FrameTime = 1f / 30f;
+
+        const string Help =
+            "commands: look | tap <object or text> | key <KeyCode> | tilt <x> <y> | type <text> | answer <button> |\n" +
+            "          net on|off | pause | resume | wait <seconds> | quit";
+
+        static string _scene;
+
+        public static int Main(string[] args)
+        {
+            UnityEngine.Debug.verbose = Array.IndexOf(args, "-v") >= 0;
+            Start();
+            bool echo = Console.IsInputRedirected;
+            Console.WriteLine(Help);
+            string line;
+            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (echo) Console.WriteLine("> " + line);
+                try
+                {
+                    Execute(line);
+                }
+                catch (Exception e) when (e is FormatException || e is ArgumentException)
+                {
+                    Console.WriteLine(e.Message);
+                }
+            }
+            PlayerPrefs.Save();
+            return 0;
+        }
+
+        /// <summary>
+        /// Loads the first scene, as the player does on launch.
+        /// </summary>
+        public static void Start()
+        {
+            Engine.SceneBuilder = Scenes.Build;
+            Application.LoadLevel("MainMenu");
+            Run(1f);
+        }
+
+        /// <summary>
+        /// Runs frames for the given seconds, telling when the scene changes.
+        /// </summary>
+        public static void Run(float seconds)
+        {
+            for (float t = 0f; t < seconds - 1E-4f && !Engine.QuitRequested; t += FrameTime)
+            {
+                Engine.Frame(FrameTime);
+                if (Application.loadedLevelName != _scene)
+                {
+                    _scene = Application.loadedLevelName;
+                    Console.WriteLine("[scene " + _scene + "]");
+                }
+            }
+        }
+
+        public static void Execute(string line)
+        {
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            switch (parts[0])
+            {
+                case "look":
+                    Console.Write(Look());
+                    break;
+                case "tap":
+                    Tap(arg);
+                    Run(1f);
+                    break;
+                case "key":
+                    Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                    Run(1f);
+                    break;
+                case "tilt":
+                    string[] xy = arg.Split(' ');
+                    float x = float.Parse(xy[0], CultureInfo.InvariantCulture), y = float.Parse(xy[1], CultureInfo.InvariantCulture);
+                    Input.acceleration = new Vector3(x, y, -Mathf.Sqrt(Mathf.Max(0f, 1f - x * x - y * y)));
+                    break;
+                case "type":
+                    if (TouchScreenKeyboard.current == null) Console.WriteLine("no keyboard is open");
+                    else TouchScreenKeyboard.current.Type(arg);
+                    Run(1f);
+                    break;
+                case "answer":
+                    if (!NativeDialogs.Answer(int.Parse(arg))) Console.WriteLine("no such dialog button");
+                    Run(1f);
+                    break;
+                case "net":
+                    Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                    break;
+                case "pause":
+                    Engine.Pause(true);
+                    break;
+                case "resume":
+                    Engine.Pause(false);
+                    Run(1f);
+                    break;
+                case "wait":
+                    Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                    break;
+                case "quit":
+                    Application.Quit();
+                    break;
+                default:
+                    Console.WriteLine(Help);
+                    break;
+            }
+        }
+
+        static bool Visible(GameObject go)
+        {
+            Camera cam = CameraFor(go.transform);
+            if (cam == null) return true;
+            Vector3 v = cam.WorldToViewportPoint(go.transform.position);
+            return v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
+        }
+
+        /// <summary>
+        /// The camera a script of this object would look through: one on it or above it, else the
+        /// "Hud Camera", else the main camera.
+        /// </summary>
+        static Camera CameraFor(Transform t)
+        {
+            for (Transform p = t; p != null; p = p.parent)
+            {
+                if (p.camera != null && p.camera.enabled) return p.camera;
+            }
+            GameObject hud = GameObject.Find("Hud Camera");
+            return hud != null && hud.camera != null ? hud.camera : Camera.main;
+        }
+
+        /// <summary>
+        /// What is on screen: texts, buttons and named sprites, and any dialog waiting.
+        /// </summary>
+        public static string Look()
+        {
+            StringBuilder b = new StringBuilder();
+            foreach (GameObject go in Engine.Objects)
+            {
+                if (!go.activeInHierarchy || !Visible(go)) continue;
+                List<string> parts = new List<string>();
+                SimpleButton button = go.GetComponent<SimpleButton>();
+                Transform parent = go.transform.parent;
+                if (parent != null && parent.GetComponent<SimpleButton>() != null && parent.GetComponent<SimpleButton>().enabled) continue;
+                if (button != null && button.enabled) parts.Add("[button]");
+                foreach (tk2dTextMesh text in button != null ? go.GetComponentsInChildren<tk2dTextMesh>() : go.GetComponents<tk2dTextMesh>())
+                {
+                    if (text.renderer.enabled && text.text.Trim().Length > 0) parts.Add("\"" + text.text.Replace("\n", " ") + "\"");
+                }
+                tk2dBaseSprite sprite = go.GetComponent<tk2dBaseSprite>();
+                tk2dSpriteDefinition def = sprite == null ? null : sprite.GetCurrentSpriteDef();
+                if (def != null && go.renderer.enabled && parts.Count == 0) parts.Add("<" + def.name + ">");
+                if (parts.Count > 0) b.Append("  ").Append(go.name).Append(' ').Append(string.Join(" ", parts)).Append('\n');
+            }
+            NativeDialogs.Dialog dialog = NativeDialogs.Current;
+            if (dialog != null) b.Append("  dialog: ").Append(dialog.title).Append(" [").Append(string.Join("] [", dialog.buttons)).Append("]\n");
+            return b.ToString();
+        }
+
+        /// <summary>
+        /// A finger on the object of that name, or on the button showing that text, through the
+        /// camera that sees it.
+        /// </summary>
+        public static void Tap(string target)
+        {
+            Collider c = Find(target);
+            if (c == null) throw new ArgumentException("nothing to tap called " + target);
+            Camera cam = CameraFor(c.transform);
+            Vector3 screen = cam.WorldToScreenPoint(c.bounds.center);
+            Input.Tap(new Vector2(screen.x, screen.y));
+        }
+
+        static Collider Find(string target)
+        {
+            foreach (GameObject go in Engine.Objects)
+            {
+                if (go.activeInHierarchy && go.name == target && go.collider != null && go.collider.enabled) return go.collider;
+            }
+            foreach (GameObject go in Engine.Objects)
+            {
+                tk2dTextMesh text = go.GetComponent<tk2dTextMesh>();
+                if (!go.activeInHierarchy || text == null || !Visible(go) || !string.Equals(text.text.Trim(), target, StringComparison.OrdinalIgnoreCase)) continue;
+                for (Transform t = go.transform; t != null; t = t.parent)
+                {
+                    if (t.collider != null && t.collider.enabled) return t.collider;
+                }
+            }
+            return null;
+        }
+    }
+}
