@@ -14,6 +14,8 @@ namespace Player
             switch (name)
             {
                 case "MainMenu": MainMenu(); break;
+                case "LevelSelect": LevelSelect(); break;
+                case "LoadLevel": LoadLevel(); break;
                 default: Empty(name); break;
             }
         }
@@ -40,6 +42,87 @@ namespace Player
             OptionScreen(root.transform, true);
             CalibrateScreen(root.transform);
             Alert(root.transform);
+        }
+
+        static void LevelSelect()
+        {
+            GameObject root = Ui.Obj("LevelSelect", null);
+            LevelSelectScreen screen = root.AddComponent<LevelSelectScreen>();
+            screen.viewCamera = Ui.Camera("Hud Camera", root.transform, true);
+            screen.title = Ui.Text("Title", root.transform, 0f, 210f).gameObject;
+            screen.LevelPackFlipper = Ui.Flipper("Pack", root.transform, 0f, 170f).GetComponent<FlipperButton>();
+            screen.levelCircle = LevelCircle(root.transform, LevelPack.Original);
+            screen.levelCircleExtended = LevelCircle(root.transform, LevelPack.Extended);
+            screen.btnStart = Ui.Button("StartLevel", root.transform, 0f, -130f);
+            screen.btnRemoveAds = Ui.Button("RemoveAds", root.transform, 0f, -170f, "REMOVE ADS");
+            screen.btnBack = Ui.Button("MainMenu", root.transform, 0f, -210f, "MAIN MENU");
+            screen.btnCheat = Ui.Button("Cheat", root.transform, 0f, -250f);
+            screen.UnlockEffect = Ui.Prefab("UnlockAllEffect", go =>
+            {
+                UnlockAllEffect effect = go.AddComponent<UnlockAllEffect>();
+                effect.UnlockParticle = Ui.Obj("UnlockParticle", go.transform);
+                effect.UnlockParticle.AddComponent<ParticleSystem>();
+            }).GetComponent<UnlockAllEffect>();
+        }
+
+        /// <summary>
+        /// A pack's circle of levels: per level a "Selected" marker, a star and a "Collider" to
+        /// touch, laid out around the centre.
+        /// </summary>
+        static LevelCircle LevelCircle(Transform parent, LevelPack pack)
+        {
+            GameObject go = Ui.Obj(pack == LevelPack.Original ? "LevelCircle" : "LevelCircleExtended", parent, 0f, 20f);
+            LevelCircle circle = go.AddComponent<LevelCircle>();
+            circle.Pack = pack;
+            circle.InCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            circle.levelMap = Ui.Obj("LevelMap", go.transform);
+            circle.levelName = Ui.Text("LevelName", go.transform, 0f, 0f).gameObject;
+            Transform stars = Ui.Obj("Stars", go.transform).transform;
+            int min = UserSettings.I.GetPackMinLevel(pack), max = UserSettings.I.GetPackMaxLevel(pack);
+            for (int level = min; level <= max; level++)
+            {
+                float angle = Mathf.PI / 2f - 2f * Mathf.PI * (level - min) / (max - min + 1);
+                Vector3 at = new Vector3(Mathf.Cos(angle), Mathf.Sin(angle), 0f) * 110f;
+                GameObject selected = Ui.Obj("Selected" + level, go.transform, at);
+                Ui.Sprite<tk2dSprite>(selected, "unlocked_" + level);
+                Ui.SpriteId((level < 10 ? "Select0" : "Select") + level);
+                selected.AddComponent<LevelSelectGfx>();
+                Ui.Sprite<tk2dSprite>(Ui.Obj("Star" + level, stars, at + new Vector3(0f, -15f, 0f)), "Skillstars/0");
+                Ui.Obj("Collider" + level, go.transform, at).AddComponent<BoxCollider>().size = new Vector3(30f, 30f, 1f);
+            }
+            foreach (string star in new[] { "Skillstars/1", "Skillstars/2", "SkillstarsExpert/0", "SkillstarsExpert/1", "SkillstarsExpert/2" }) Ui.SpriteId(star);
+            if (pack == LevelPack.Original) Ui.Sprite<tk2dSprite>(Ui.Obj("Background20", go.transform), "Background20");
+            return circle;
+        }
+
+        static void LoadLevel()
+        {
+            GameObject root = Ui.Obj("LoadLevel", null);
+            Ui.Camera("Hud Camera", root.transform, true);
+            LoadLevelScreen screen = root.AddComponent<LoadLevelScreen>();
+            screen.title = Ui.Text("Title", root.transform, 0f, 210f).gameObject;
+            screen.levelName = Ui.Text("LevelName", root.transform, 0f, 180f).gameObject;
+            screen.LoadingTip = Ui.Text("LoadingTip", root.transform, 0f, -150f, "LOADING HINT");
+            screen.background = Ui.Obj("Background", root.transform);
+            screen.helpGroup = Ui.Obj("Help", root.transform);
+            screen.levelCircle = LevelCircle(root.transform, LevelPack.Original).gameObject;
+            screen.levelCircleExtended = LevelCircle(root.transform, LevelPack.Extended).gameObject;
+            screen.instruction0 = Ui.Obj("Instruction0", screen.helpGroup.transform);
+            screen.instruction1 = Ui.Obj("Instruction1", screen.helpGroup.transform);
+            screen.instruction2 = Ui.Obj("Instruction2", screen.helpGroup.transform);
+            screen.instruction3 = Ui.Obj("Instruction3", screen.helpGroup.transform);
+            GameObject[] bars = new GameObject[5];
+            for (int i = 0; i < 5; i++)
+            {
+                bars[i] = Ui.Obj("Bar" + i, root.transform, -80f + 40f * i, -220f);
+                Ui.Sprite<tk2dSprite>(bars[i], "UI_Loadingbar_Off");
+            }
+            Ui.SpriteId("UI_Loadingbar_On");
+            screen.bar0 = bars[0];
+            screen.bar1 = bars[1];
+            screen.bar2 = bars[2];
+            screen.bar3 = bars[3];
+            screen.bar4 = bars[4];
         }
 
         public static IngameOptionScreen OptionScreen(Transform parent, bool inMainMenu)

@@ -35,6 +35,25 @@ namespace Player
             return Obj(name, parent, position.x, position.y, position.z);
         }
 
+        /// <summary>
+        /// A prefab: an asset outside the scene that the game instantiates.
+        /// </summary>
+        public static GameObject Prefab(string name, Action<GameObject> build)
+        {
+            bool was = Engine.AssetMode;
+            Engine.AssetMode = true;
+            try
+            {
+                GameObject go = new GameObject(name);
+                build(go);
+                return go;
+            }
+            finally
+            {
+                Engine.AssetMode = was;
+            }
+        }
+
         public static T Add<T>(GameObject go, Action<T> setup = null) where T : Component
         {
             T c = go.AddComponent<T>();

@@ -24,6 +24,7 @@ namespace EVDAFEN.Tests
             UserSettings.I.ResetToDefaults();
             Engine.Reset();
             Debug.verbose = false;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
 
         /// <summary>
