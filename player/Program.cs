@@ -169,6 +169,11 @@ namespace Player
                 if (def != null && go.renderer.enabled && parts.Count == 0) parts.Add("<" + def.name + ">");
                 if (parts.Count > 0) b.Append("  ").Append(go.name).Append(' ').Append(string.Join(" ", parts)).Append('\n');
             }
+            if (World.vessel != null)
+            {
+                Vector3 at = World.vessel.transform.position;
+                b.Append(string.Format(CultureInfo.InvariantCulture, "  vessel at ({0:F0}, {1:F0}) lives {2} orbs {3} shield {4}\n", at.x, at.z, Vessel.Lives, Vessel.Orbs, World.vessel.shield));
+            }
             NativeDialogs.Dialog dialog = NativeDialogs.Current;
             if (dialog != null) b.Append("  dialog: ").Append(dialog.title).Append(" [").Append(string.Join("] [", dialog.buttons)).Append("]\n");
             return b.ToString();

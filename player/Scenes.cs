@@ -16,7 +16,11 @@ namespace Player
                 case "MainMenu": MainMenu(); break;
                 case "LevelSelect": LevelSelect(); break;
                 case "LoadLevel": LoadLevel(); break;
-                default: Empty(name); break;
+                default:
+                    int level;
+                    if (name.StartsWith("level2") && int.TryParse(name.Substring(name.IndexOf('-') + 1), out level)) LevelScene.Build(level);
+                    else Empty(name);
+                    break;
             }
         }
 

@@ -10,7 +10,7 @@ namespace EVDAFEN.Tests
         {
             foreach (string text in new[] { "NEW GAME", "CONTINUE GAME", "OPTIONS", "LEADERBOARDS", "CREDITS" })
                 Assert.Contains("\"" + text + "\"", Screen);
-            Assert.Empty(Engine.Exceptions);
+            AssertNoScriptErrors();
         }
 
         [Fact]

@@ -28,6 +28,14 @@ namespace EVDAFEN.Tests
         }
 
         /// <summary>
+        /// No script has thrown since the test began.
+        /// </summary>
+        protected static void AssertNoScriptErrors()
+        {
+            Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
+        }
+
+        /// <summary>
         /// Runs frames until the condition holds, failing after the given real seconds.
         /// </summary>
         protected static void RunUntil(Func<bool> condition, float seconds = 10f)
@@ -84,5 +92,19 @@ namespace EVDAFEN.Tests
         protected static string Screen { get { return global::Player.Program.Look(); } }
 
         protected static string Scene { get { return UnityEngine.Application.loadedLevelName; } }
+
+        /// <summary>
+        /// Loads a level through the loading screen, as level select does, until the vessel can move.
+        /// </summary>
+        protected static StandardVessel PlayLevel(int levelNum, bool restart = false)
+        {
+            LoadLevelScreen.LevelToLoad = levelNum;
+            World.IsRestart = restart;
+            UnityEngine.Application.LoadLevel("LoadLevel");
+            string scene = UserSettings.I.GetSceneName(levelNum);
+            RunUntil(() => Scene == scene && World._world != null && World.vessel is StandardVessel && World.vessel && ((StandardVessel)World.vessel).canMove
+                && ((StandardVessel)World.vessel).dieTimer < 0 && UnityEngine.Time.timeScale == 1f);
+            return (StandardVessel)World.vessel;
+        }
     }
 }

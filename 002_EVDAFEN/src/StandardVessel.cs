@@ -154,6 +154,7 @@ public class StandardVessel : Vessel {
 			return true;
 		}
 
+		Layer = GetParameterInt("layer");
 		_cameraFollow = World.cameraFollow;
 		_cameraTransform = _cameraFollow.camera.transform;
 		

@@ -196,6 +196,8 @@ public class World : MonoBehaviour
         {
             LevelEP2Runtime levelRunning = new LevelEP2Runtime();
             StartCoroutine(levelRunning.LoadAsync(this, LevelNum, () => {
+                TopmostLayer = levelRunning.TopmostLayer;
+                AbyssLayer = levelRunning.AbyssLayer;
                 InitWorld();
             }));
         } else {
