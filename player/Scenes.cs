@@ -17,6 +17,7 @@ namespace Player
                 case "LevelSelect": LevelSelect(); break;
                 case "LoadLevel": LoadLevel(); break;
                 default:
+                    if (ResultScenes.Build(name)) break;
                     int level;
                     if (name.StartsWith("level2") && int.TryParse(name.Substring(name.IndexOf('-') + 1), out level)) LevelScene.Build(level);
                     else Empty(name);
