@@ -171,7 +171,9 @@ namespace Player
         }
 
         /// <summary>
-        /// The prefabs the level loader asks LevelAssets for, by name.
+        /// The prefabs the level loader asks LevelAssets for, by name. The loader turns entities to
+        /// face down, so an entity's local y points along the level (world z) and its local z is
+        /// the height of its colliders.
         /// </summary>
         static void Assets()
         {
@@ -194,18 +196,51 @@ namespace Player
             }));
             add(Prefab<Checkpoint>("CheckpointEntity", p =>
             {
-                Trigger(p.gameObject, new Vector3(320f, 256f, 32f));
-                GameObject shield = Ui.Obj("Shield", p.transform, 0f, 0f, 40f);
+                Trigger(p.gameObject, new Vector3(320f, 32f, 256f));
+                GameObject shield = Ui.Obj("Shield", p.transform, 0f, 40f, 0f);
                 Ui.Sprite<tk2dSprite>(shield, "Shield");
                 Trigger(shield, 16f);
                 shield.AddComponent<Shield>();
             }));
             add(Prefab<Mainframe>("MainframeEntity", p =>
             {
-                Trigger(p.gameObject, new Vector3(192f, 256f, 400f));
+                Trigger(p.gameObject, new Vector3(192f, 400f, 256f));
                 Ui.Sprite<tk2dSprite>(Ui.Obj("Sprite", p.transform), "Mainframe");
             }));
+            add(Prefab<Door>("DoorEntity", p =>
+            {
+                p.gameObject.AddComponent<BoxCollider>().size = new Vector3(64f, 64f, 256f);
+                Ui.Animated(Ui.Obj("Sprite", p.transform), "DoorOpen");
+            }));
+            add(LaserDoor("LaserDoorEntity", false));
+            add(LaserDoor("LaserDoorVerticalEntity", true));
+            add(Prefab<Puck>("PuckEntity", p =>
+            {
+                p.tag = Constants.TagPuck;
+                p.gameObject.AddComponent<Rigidbody>().useGravity = false;
+                p.rigidbody.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
+                p.gameObject.AddComponent<SphereCollider>().radius = 16f;
+                Ui.Sprite<tk2dSprite>(Ui.Obj("Sprite", p.transform), "puck/0");
+            }));
+            add(Prefab<PuckSlot>("PuckSlotEntity", p =>
+            {
+                Trigger(p.gameObject, 32f);
+                Ui.Sprite<tk2dSprite>(Ui.Obj("Sprite", p.transform), "puck/0");
+                Ui.SpriteId("puck/1");
+            }));
+            add(Prefab<HUDMessageEntity>("HUDMessageEntity", null));
             assets.Assets = list.ToArray();
+        }
+
+        static LaserDoor LaserDoor(string name, bool vertical)
+        {
+            return Prefab<LaserDoor>(name, p =>
+            {
+                p.isVertical = vertical;
+                p.gameObject.AddComponent<BoxCollider>().size = vertical ? new Vector3(16f, 64f, 256f) : new Vector3(64f, 16f, 256f);
+                string postfix = vertical ? "Vertical" : "";
+                Ui.Animated(Ui.Obj("Sprite", p.transform), "LaserDoorRed" + postfix, "LaserDoorGreen" + postfix, "LaserDoorBlue" + postfix, "LaserDoorOpen" + postfix);
+            });
         }
 
         static void Trigger(GameObject go, float radius)

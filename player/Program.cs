@@ -15,8 +15,8 @@ namespace Player
         public const float FrameTime = 1f / 30f;
 
         const string Help =
-            "commands: look | tap <object or text> | key <KeyCode> | tilt <x> <y> | type <text> | answer <button> |\n" +
-            "          net on|off | pause | resume | wait <seconds> | quit";
+            "commands: look | tap <object or text> | touch <x> <y> | fingers <n> | key <KeyCode> | tilt <x> <y> |\n" +
+            "          type <text> | answer <button> | net on|off | pause | resume | wait <seconds> | quit";
 
         static string _scene;
 
@@ -83,6 +83,19 @@ namespace Player
                 case "tap":
                     Tap(arg);
                     Run(1f);
+                    break;
+                case "touch":
+                    string[] at = arg.Split(' ');
+                    Input.Tap(new Vector2(float.Parse(at[0], CultureInfo.InvariantCulture) * Screen.width / 320f, float.Parse(at[1], CultureInfo.InvariantCulture) * Screen.height / 480f));
+                    Run(1f);
+                    break;
+                case "fingers":
+                    Vector2[] fingers = new Vector2[int.Parse(arg)];
+                    for (int i = 0; i < fingers.Length; i++) fingers[i] = new Vector2(Screen.width / 2f + 20f * i, Screen.height / 2f);
+                    Input.Hold(fingers);
+                    Run(0.5f);
+                    Input.Hold();
+                    Run(0.5f);
                     break;
                 case "key":
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
@@ -158,7 +171,7 @@ namespace Player
                 List<string> parts = new List<string>();
                 SimpleButton button = go.GetComponent<SimpleButton>();
                 Transform parent = go.transform.parent;
-                if (parent != null && parent.GetComponent<SimpleButton>() != null && parent.GetComponent<SimpleButton>().enabled) continue;
+                if (parent != null && parent.GetComponent<SimpleButton>() != null) continue;
                 if (button != null && button.enabled) parts.Add("[button]");
                 foreach (tk2dTextMesh text in button != null ? go.GetComponentsInChildren<tk2dTextMesh>() : go.GetComponents<tk2dTextMesh>())
                 {

@@ -64,6 +64,7 @@ namespace EVDAFEN.Tests
 
         public virtual void Dispose()
         {
+            Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
             Engine.Reset();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
@@ -94,6 +95,15 @@ namespace EVDAFEN.Tests
         protected static string Scene { get { return UnityEngine.Application.loadedLevelName; } }
 
         /// <summary>
+        /// Plays a course the test made, as level 1.
+        /// </summary>
+        protected StandardVessel PlayCourse(Course course)
+        {
+            course.Install(Folder, 1);
+            return PlayLevel(1);
+        }
+
+        /// <summary>
         /// Loads a level through the loading screen, as level select does, until the vessel can move.
         /// </summary>
         protected static StandardVessel PlayLevel(int levelNum, bool restart = false)
@@ -101,6 +111,7 @@ namespace EVDAFEN.Tests
             LoadLevelScreen.LevelToLoad = levelNum;
             World.IsRestart = restart;
             UnityEngine.Application.LoadLevel("LoadLevel");
+            Engine.Frame(1f / 30f);
             string scene = UserSettings.I.GetSceneName(levelNum);
             RunUntil(() => Scene == scene && World._world != null && World.vessel is StandardVessel && World.vessel && ((StandardVessel)World.vessel).canMove
                 && ((StandardVessel)World.vessel).dieTimer < 0 && UnityEngine.Time.timeScale == 1f);

@@ -87,10 +87,30 @@ public class Entity : MonoBehaviour, IFreezable
 
 	public virtual void InitParametersInEditor()
 	{
+		SetFieldsFromParameters();
 	}
 
 	public virtual void InitParametersInRuntime()
 	{
+		SetFieldsFromParameters();
+	}
+
+	/// <summary>
+	/// A parameter named like one of the entity's public number, flag or text fields sets it.
+	/// </summary>
+	private void SetFieldsFromParameters()
+	{
+		foreach (System.Reflection.FieldInfo field in GetType().GetFields())
+		{
+			if (GetParameterString(field.Name) == null || field.IsStatic)
+			{
+				continue;
+			}
+			if (field.FieldType == typeof(int)) field.SetValue(this, GetParameterInt(field.Name));
+			else if (field.FieldType == typeof(float)) field.SetValue(this, GetParameterFloat(field.Name));
+			else if (field.FieldType == typeof(bool)) field.SetValue(this, GetParameterBool(field.Name));
+			else if (field.FieldType == typeof(string)) field.SetValue(this, GetParameterString(field.Name));
+		}
 	}
 
 	#endregion

@@ -325,10 +325,10 @@ namespace UnityEngine
             Vector3 right = Vector3.Cross(upwards, forward);
             if (right.sqrMagnitude < 1E-10f)
             {
-                // Looking along the up vector: pick any perpendicular right.
-                right = Vector3.Cross(Mathf.Abs(forward.z) < 0.9f ? Vector3.forward : Vector3.right, forward);
-                right = -right;
-                if (right.sqrMagnitude < 1E-10f) right = Vector3.right;
+                // Looking along the up vector: keep x as right where it can be (Unity gives
+                // Euler(90, 0, 0) for looking down).
+                right = Mathf.Abs(forward.x) < 0.9f ? Vector3.right : Vector3.forward;
+                right = right - forward * Vector3.Dot(right, forward);
             }
             right = right.normalized;
             Vector3 up = Vector3.Cross(forward, right);

@@ -1,6 +1,7 @@
 // Engine stand-in: plain physics. Rigidbodies integrate their velocity; colliders are boxes,
 // spheres, or bounds (capsule, mesh). Overlapping colliders send OnTriggerEnter/Stay/Exit, or for
-// solid pairs OnCollisionEnter/Stay/Exit after a moving body is pushed out; rays test bounds.
+// solid pairs OnCollisionEnter/Stay/Exit (seeing the bodies' velocities of the impact), after which
+// a moving body is pushed out; rays test bounds.
 using System;
 using System.Collections.Generic;
 
@@ -402,10 +403,13 @@ namespace UnityEngine
                     bool trigger = a.isTrigger || b.isTrigger;
                     now[key] = trigger;
                     _pairs[key] = new[] { a, b };
-                    if (!trigger) Separate(a, b, normal, depth);
                     bool wasTouching = _touching.ContainsKey(key);
                     if (trigger) SendTrigger(a, b, wasTouching ? "OnTriggerStay" : "OnTriggerEnter");
-                    else SendCollision(a, b, normal, wasTouching ? "OnCollisionStay" : "OnCollisionEnter");
+                    else
+                    {
+                        SendCollision(a, b, normal, wasTouching ? "OnCollisionStay" : "OnCollisionEnter");
+                        Separate(a, b, normal, depth);
+                    }
                 }
             }
             foreach (KeyValuePair<long, bool> old in _touching)
