@@ -135,6 +135,8 @@ namespace Player
             }), 1);
             add(Prefab<VesselMatrixDespawnEntity>("VesselMatrixDespawnEntity", null), 1);
             add(Prefab<VesselFadeoutDespawnEntity>("VesselFadeoutDespawnEntity", null), 1);
+            EnemyAssets.AddToPool(add);
+            ModeAssets.AddToPool(add);
             pool.Entries = entries.ToArray();
         }
 
@@ -229,6 +231,8 @@ namespace Player
                 Ui.SpriteId("puck/1");
             }));
             add(Prefab<HUDMessageEntity>("HUDMessageEntity", null));
+            EnemyAssets.Add(add);
+            ModeAssets.Add(add);
             assets.Assets = list.ToArray();
         }
 
