@@ -23,6 +23,8 @@ namespace Player
         public static int Main(string[] args)
         {
             UnityEngine.Debug.verbose = Array.IndexOf(args, "-v") >= 0;
+            int settings = Array.IndexOf(args, "--settings");
+            if (settings >= 0 && settings + 1 < args.Length) ServeSettings(args[settings + 1]);
             Start();
             bool echo = Console.IsInputRedirected;
             Console.WriteLine(Help);
@@ -43,6 +45,18 @@ namespace Player
             }
             PlayerPrefs.Save();
             return 0;
+        }
+
+        /// <summary>
+        /// Starts the local stand-in of the settings server with the settings in the file, and
+        /// points the game's call home at it; a file "promos.json" beside it is served as well.
+        /// </summary>
+        static void ServeSettings(string file)
+        {
+            SettingsServer server = new SettingsServer(BuildSettings.Current.ServerSettingsSecret, System.IO.File.ReadAllText(file));
+            string promos = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(file)), "promos.json");
+            if (System.IO.File.Exists(promos)) server.Documents["/promos.json"] = System.IO.File.ReadAllText(promos);
+            BuildSettings.Current.ServerSettingsURL = server.CallHomeUrl;
         }
 
         /// <summary>

@@ -23,8 +23,28 @@ namespace EVDAFEN.Tests
             Storage.persistent.Delete();
             UserSettings.I.ResetToDefaults();
             Engine.Reset();
+            qualeVex.Instance.name = "qualeVex";
             Debug.verbose = false;
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            typeof(SolmeLioStore).GetField("_hasPurchasedRemoveAds", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+            GooglePlayBilling.SetOwned(SolmeLioStore.ProductIdRemoveAds, false);
+            VungleAndroid.videoAvailable = false;
+            VungleAndroid.watchedFraction = 1.0;
+            Chartboost.adsAvailable = false;
+            FlurryAgent.Clear();
+        }
+
+        /// <summary>
+        /// Runs frames for the given seconds of real time, for answers from across the network.
+        /// </summary>
+        protected static void RunRealTime(double seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                Engine.Frame(1f / 30f);
+                System.Threading.Thread.Sleep(1);
+            }
         }
 
         /// <summary>

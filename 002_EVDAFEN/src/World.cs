@@ -152,7 +152,7 @@ public class World : MonoBehaviour
 
     void Awake()
     {        
-        SolmeLioMetrics.StartLevel(levelNum, UserSettings.I.expert);
+        SolmeLioMetrics.StartLevel(LevelNum, UserSettings.I.expert);
         SolmeLioMetrics.StartLevelScreen(SolmeLioMetrics.LevelScreens.Level_, LevelNum);
         SleepTimeoutManager.NeverSleep();
 
@@ -311,7 +311,7 @@ public class World : MonoBehaviour
                         SolmeLioAds.Vungle.displayIncentivizedAdvert(action == SolmeLioAds.AdAction.ShowAdSkippable);
                         return;
                     }
-                    else if (SolmeLioAds.ChartBoost.HasPreparedAd("BeforeNewLevel" + levelNum, EVDAFEN.AdManager.AdType.Interstitial))
+                    else if (SolmeLioAds.ChartBoost.HasPreparedAd(SolmeLioAds.BeforeNewLevel, EVDAFEN.AdManager.AdType.Interstitial))
                     {
                         if (action == SolmeLioAds.AdAction.ShowAdSkippable) {
                             SolmeLioMetrics.StartScreen(SolmeLioMetrics.Screens.InterstitialAd);
@@ -320,7 +320,7 @@ public class World : MonoBehaviour
                         }
                         SolmeLioAds.ReportAboutToSeeAd();
                         SolmeLioMetrics.ShowAd(SolmeLioMetrics.AdType.ChartBoost);
-                        SolmeLioAds.ChartBoost.ShowAd("BeforeNewLevel" + levelNum, EVDAFEN.AdManager.AdType.Interstitial, ChartBoostWasViewed);
+                        SolmeLioAds.ChartBoost.ShowAd(SolmeLioAds.BeforeNewLevel, EVDAFEN.AdManager.AdType.Interstitial, ChartBoostWasViewed);
                         return;
                     } else {
                         // No ad was available, so this falls through to the normal fade-in.

@@ -28,8 +28,10 @@ public static class GooglePlayBilling
     /// </summary>
     public static void Purchase(string sku, Action<bool, string> done)
     {
+        bool paid = billingSupported && _owned.Contains(sku);
+        Console.WriteLine("[store] " + sku + (paid ? ": purchased" : ": payment not completed"));
         if (!billingSupported) done(false, "Billing unavailable");
-        else if (_owned.Contains(sku)) done(true, "order." + (++_orders));
+        else if (paid) done(true, "order." + (++_orders));
         else done(false, "Payment not completed");
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Vungle video ad service (Prime31's Android binding): an ad service, not
 // rebuilt. No video is available unless a test's own call (or the player) makes one available;
-// showing one raises the manager's start, view and end events over the next frames.
+// showing one raises the manager's start event on the next frame, then its view and end events.
 using UnityEngine;
 
 public static class VungleAndroid
@@ -34,10 +34,33 @@ public static class VungleAndroid
     {
         if (!videoAvailable) return;
         Debug.Log("Vungle: showing a video ad");
-        VungleAndroidManager.pending = true;
+        new GameObject("Vungle").AddComponent<VideoView>();
+    }
+
+    /// <summary>
+    /// The video on screen: it starts, then ends on the next frame, reporting how much was watched.
+    /// </summary>
+    class VideoView : MonoBehaviour
+    {
+        bool _started;
+
+        void Update()
+        {
+            if (!_started)
+            {
+                _started = true;
+                VungleAndroidManager.Raise(true, 0.0);
+                return;
+            }
+            Destroy(gameObject);
+            VungleAndroidManager.Raise(false, watchedFraction);
+        }
     }
 }
 
+/// <summary>
+/// The plug-in's event hub; the game adds it to an object and subscribes to its events.
+/// </summary>
 public class VungleAndroidManager : MonoBehaviour
 {
     public static event System.Action<double, double> onVungleViewEvent;
@@ -45,25 +68,17 @@ public class VungleAndroidManager : MonoBehaviour
     public static event System.Action onVungleAdEndEvent;
     public static event System.Action<bool> onPauseChanged;
 
-    internal static bool pending;
-    bool _showing;
-
-    void Update()
+    internal static void Raise(bool start, double watched)
     {
-        if (_showing)
+        const double length = 15.0;
+        if (start)
         {
-            _showing = false;
-            const double length = 15.0;
-            if (onVungleViewEvent != null) onVungleViewEvent(length * VungleAndroid.watchedFraction, length);
-            if (onVungleAdEndEvent != null) onVungleAdEndEvent();
-            if (onPauseChanged != null) onPauseChanged(false);
-        }
-        else if (pending)
-        {
-            pending = false;
-            _showing = true;
             if (onPauseChanged != null) onPauseChanged(true);
             if (onVungleAdStartEvent != null) onVungleAdStartEvent();
+            return;
         }
+        if (onVungleViewEvent != null) onVungleViewEvent(length * watched, length);
+        if (onVungleAdEndEvent != null) onVungleAdEndEvent();
+        if (onPauseChanged != null) onPauseChanged(false);
     }
 }

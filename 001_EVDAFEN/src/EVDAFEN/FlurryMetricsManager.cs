@@ -11,9 +11,21 @@ namespace EVDAFEN
         public override bool SupportsTimedEvents { get { return true; } }
         public override bool SupportsEventParameters { get { return true; } }
 
+        /// <summary>
+        /// The session also ends while the application is paused and starts again on resume.
+        /// </summary>
         public override void Initialize()
         {
             FlurryAgent.StartSession(BuildSettings.Current.MetricKey);
+            qualeVex.ApplicationPausedOrResumed += OnApplicationPausedOrResumed;
+        }
+
+        void OnApplicationPausedOrResumed(bool pPaused)
+        {
+            if (pPaused)
+                FlurryAgent.EndSession();
+            else
+                FlurryAgent.StartSession(BuildSettings.Current.MetricKey);
         }
 
         public override void LogEvent(string pLogEvent)

@@ -13,7 +13,7 @@ namespace EVDAFEN
         }
 
         public override bool IsReadyForPurchase {
-            get { return IsAvailable && string.IsNullOrEmpty(_pendingProductId); }
+            get { return IsAvailable; }
         }
 
         public override void RestorePurchases() {
