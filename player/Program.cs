@@ -16,7 +16,8 @@ namespace Player
 
         const string Help =
             "commands: look | tap <object or text> | touch <x> <y> | fingers <n> | key <KeyCode> | tilt <x> <y> |\n" +
-            "          type <text> | answer <button> | net on|off | pause | resume | wait <seconds> | quit";
+            "          type <text> | answer <button> | net on|off | pause | resume | wait <seconds> | quit |\n" +
+            "          sphero on|off | sphero pair <name> | sphero fail | sphero tilt <x> <y> | sphero drop";
 
         static string _scene;
 
@@ -139,11 +140,49 @@ namespace Player
                     Engine.Pause(false);
                     Run(1f);
                     break;
+                case "sphero":
+                    Sphero(arg);
+                    Run(0.2f);
+                    break;
                 case "wait":
                     Run(float.Parse(arg, CultureInfo.InvariantCulture));
                     break;
                 case "quit":
                     Application.Quit();
+                    break;
+                default:
+                    Console.WriteLine(Help);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// The Sphero robot, a device the player holds: Bluetooth, pairing, a failing connection,
+        /// the robot's tilt (one accelerometer frame) and the robot dropping out.
+        /// </summary>
+        static void Sphero(string arg)
+        {
+            string[] parts = arg.Split(new[] { ' ' }, 2);
+            string rest = parts.Length > 1 ? parts[1] : string.Empty;
+            switch (parts[0])
+            {
+                case "on":
+                case "off":
+                    SpheroProvider.SetAdapterEnabled(parts[0] == "on");
+                    break;
+                case "pair":
+                    SpheroProvider.AddPairedRobot(rest);
+                    break;
+                case "fail":
+                    SpheroProvider.FailNextConnection();
+                    break;
+                case "tilt":
+                    string[] xy = rest.Split(' ');
+                    if (!SpheroProvider.SendAccelerometer(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), -1f))
+                        Console.WriteLine("no robot is streaming");
+                    break;
+                case "drop":
+                    SpheroProvider.SendDisconnect(null);
                     break;
                 default:
                     Console.WriteLine(Help);

@@ -137,6 +137,30 @@ namespace Player
         }
 
         /// <summary>
+        /// A flipper over a list of values (level 1, level 2, ...), laid out as Flipper.
+        /// </summary>
+        public static FlipperButtonMultipleValues ValueFlipper(string name, Transform parent, float x, float y)
+        {
+            GameObject go = Obj(name, parent, x, y);
+            FlipperButtonMultipleValues f = go.AddComponent<FlipperButtonMultipleValues>();
+            f.Title = Text("Title", go.transform, 0f, 15f).gameObject;
+            f.Value = Text("Value", go.transform, 0f, -15f).gameObject;
+            f.ButtonLeft = Button(name + "Left", go.transform, -120f, -15f, "", 40f);
+            f.ButtonRight = Button(name + "Right", go.transform, 120f, -15f, "", 40f);
+            f.Overlay = Obj("Overlay", go.transform);
+            Sprite<tk2dSprite>(f.Overlay, "flipper_overlay");
+            return f;
+        }
+
+        /// <summary>
+        /// A plain text mesh, for scripts that set a tk2dTextMesh themselves.
+        /// </summary>
+        public static tk2dTextMesh Label(string name, Transform parent, float x, float y)
+        {
+            return Obj(name, parent, x, y).AddComponent<tk2dTextMesh>();
+        }
+
+        /// <summary>
         /// An orthographic camera looking along +z over a 320 by 480 screen.
         /// </summary>
         public static Camera Camera(string name, Transform parent, bool main)

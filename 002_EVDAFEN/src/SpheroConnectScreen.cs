@@ -36,8 +36,8 @@ public class SpheroConnectScreen : MonoBehaviour {
     public event System.Action EventGoBack;
     public static event System.Action SpheroConnected;
 
-    // Use this for initialization
-    void Start() {
+    // Runs on the first activation, so the provider is there before the options call Search.
+    void Awake() {
         spheroProvider = SpheroProvider.GetSharedProvider();
         ButtonGoBack.ButtonUpEvent += delegate(SimpleButton a) { OnGoBack(); };
         Instructions.SetStringID("Sphero Instructions");

@@ -62,11 +62,12 @@ namespace UnityEngine
         public static bool anyKey { get { return _keysHeld.Count > 0 || _mouseHeld; } }
 
         /// <summary>
-        /// A finger (and the mouse) pressing at a screen point for one frame, then lifting.
+        /// A finger (and the mouse) pressing at a screen point, resting there for a frame, then lifting.
         /// </summary>
         public static void Tap(Vector2 screenPosition)
         {
             _queue.Enqueue(new FrameInput { press = screenPosition });
+            _queue.Enqueue(new FrameInput());
             _queue.Enqueue(new FrameInput { release = true });
         }
 
@@ -103,6 +104,10 @@ namespace UnityEngine
                 _mouseUp = true;
                 _mouseHeld = false;
                 touches.Add(new Touch { fingerId = 0, position = _pressPosition, phase = TouchPhase.Ended, tapCount = 1 });
+            }
+            else if (_mouseHeld)
+            {
+                touches.Add(new Touch { fingerId = 0, position = _pressPosition, phase = TouchPhase.Stationary, tapCount = 1 });
             }
             if (f != null && f.keyDown != KeyCode.None)
             {

@@ -547,6 +547,11 @@ namespace UnityEngine
             return hits.Length > 0;
         }
 
+        public static bool SphereCast(Ray ray, float radius, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            return SphereCastAll(ray, radius, distance, layerMask).Length > 0;
+        }
+
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return SphereCast(new Ray(origin, direction), radius, out hitInfo, distance, layerMask);

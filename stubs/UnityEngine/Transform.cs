@@ -159,6 +159,12 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
 
+        /// <summary>
+        /// Unity's older form: turns about a world axis through the transform's own position, by an
+        /// angle in radians.
+        /// </summary>
+        public void RotateAround(Vector3 axis, float angle) { RotateAround(position, axis, angle * Mathf.Rad2Deg); }
+
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
