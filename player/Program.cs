@@ -225,7 +225,7 @@ namespace Player
                 SimpleButton button = go.GetComponent<SimpleButton>();
                 Transform parent = go.transform.parent;
                 if (parent != null && parent.GetComponent<SimpleButton>() != null) continue;
-                if (button != null && button.enabled) parts.Add("[button]");
+                if (button != null && button.enabled && (go.renderer == null || go.renderer.enabled)) parts.Add("[button]");
                 foreach (tk2dTextMesh text in button != null ? go.GetComponentsInChildren<tk2dTextMesh>() : go.GetComponents<tk2dTextMesh>())
                 {
                     if (text.renderer.enabled && text.text.Trim().Length > 0) parts.Add("\"" + text.text.Replace("\n", " ") + "\"");
