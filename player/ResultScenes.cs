@@ -72,7 +72,7 @@ namespace Player
             screen.SfxTick = Clip("Tick");
             screen.SfxStar = Clip("Star");
             screen.SfxStarBig = Clip("StarBig");
-            Alert(root.transform);
+            Scenes.Alert(root.transform);
             screen.GfxSuperStarScreen = SuperStar();
         }
 
@@ -88,17 +88,6 @@ namespace Player
             section.Star = Ui.Obj(name + "Star", go.transform, 120f, 0f);
             Ui.Sprite<tk2dSprite>(section.Star, star);
             return section;
-        }
-
-        static Alert Alert(Transform parent)
-        {
-            GameObject go = Ui.Obj("Alert", parent);
-            Alert alert = go.AddComponent<Alert>();
-            alert.lblTitle = Ui.Text("AlertTitle", go.transform, 0f, 100f).gameObject;
-            alert.lblBody = Ui.Text("AlertBody", go.transform, 0f, 40f).gameObject;
-            alert.btn0 = Ui.Button("Yes", go.transform, 0f, -50f);
-            alert.btn1 = Ui.Button("No", go.transform, 0f, -100f);
-            return alert;
         }
 
         static GameObject SuperStar()

@@ -175,7 +175,7 @@ namespace Player
             return screen;
         }
 
-        static Alert Alert(Transform parent)
+        public static Alert Alert(Transform parent)
         {
             GameObject go = Ui.Obj("Alert", parent);
             Alert alert = go.AddComponent<Alert>();

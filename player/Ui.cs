@@ -127,12 +127,7 @@ namespace Player
         {
             GameObject go = Obj(name, parent, x, y);
             FlipperButton f = go.AddComponent<FlipperButton>();
-            f.Title = Text("Title", go.transform, 0f, 15f).gameObject;
-            f.Value = Text("Value", go.transform, 0f, -15f).gameObject;
-            f.ButtonLeft = Button(name + "Left", go.transform, -120f, -15f, "", 40f);
-            f.ButtonRight = Button(name + "Right", go.transform, 120f, -15f, "", 40f);
-            f.Overlay = Obj("Overlay", go.transform);
-            Sprite<tk2dSprite>(f.Overlay, "flipper_overlay");
+            FlipperParts(name, go, out f.Title, out f.Value, out f.ButtonLeft, out f.ButtonRight, out f.Overlay);
             return go;
         }
 
@@ -143,13 +138,18 @@ namespace Player
         {
             GameObject go = Obj(name, parent, x, y);
             FlipperButtonMultipleValues f = go.AddComponent<FlipperButtonMultipleValues>();
-            f.Title = Text("Title", go.transform, 0f, 15f).gameObject;
-            f.Value = Text("Value", go.transform, 0f, -15f).gameObject;
-            f.ButtonLeft = Button(name + "Left", go.transform, -120f, -15f, "", 40f);
-            f.ButtonRight = Button(name + "Right", go.transform, 120f, -15f, "", 40f);
-            f.Overlay = Obj("Overlay", go.transform);
-            Sprite<tk2dSprite>(f.Overlay, "flipper_overlay");
+            FlipperParts(name, go, out f.Title, out f.Value, out f.ButtonLeft, out f.ButtonRight, out f.Overlay);
             return f;
+        }
+
+        static void FlipperParts(string name, GameObject go, out GameObject title, out GameObject value, out GameObject left, out GameObject right, out GameObject overlay)
+        {
+            title = Text("Title", go.transform, 0f, 15f).gameObject;
+            value = Text("Value", go.transform, 0f, -15f).gameObject;
+            left = Button(name + "Left", go.transform, -120f, -15f, "", 40f);
+            right = Button(name + "Right", go.transform, 120f, -15f, "", 40f);
+            overlay = Obj("Overlay", go.transform);
+            Sprite<tk2dSprite>(overlay, "flipper_overlay");
         }
 
         /// <summary>
