@@ -118,7 +118,8 @@ namespace Player
             add(Effect<ExplosionEntity>("Explosion", "Explosion"), 3);
             add(Prefab<Particle>("Particle", p =>
             {
-                Ui.Animated(Ui.Obj("Sprite", p.transform), "Particle", "Particle-blue", "Particle-deathexplosion", "Particle2", "Particle_explosion");
+                Ui.Animated(Ui.Obj("Sprite", p.transform), "Particle", "Particle-blue", "Particle-deathexplosion", "Particle2", "Particle_explosion",
+                    "Particle-red", "Particle_debris1", "Particle_debris2", "Particle_debris3", "Particle_sparks");
                 p.lightEntity = Light(p.transform);
             }), 5);
             add(Prefab<Waypoint>("Waypoint", p => Ui.Sprite<tk2dSprite>(Ui.Obj("Arrow", p.transform), "Waypoint")), 3);

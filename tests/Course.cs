@@ -13,6 +13,7 @@ namespace EVDAFEN.Tests
     public class Course
     {
         public const ushort Floor = 0, Wall = 1, Spike = 2, Abyss = 3, Water = 4, Red = 5, Green = 6, Blue = 7;
+        public const byte Windmill = 9, Generator = 41, TheMerdinator = 51, Murty = 59, DN2Windmill = 63, Cthulhu = 74, Fish = 75, HomingTurret = 76;
         public const byte VesselStart = 2, LaserDoor = 3, LifeOrb = 5, Door = 6, PuckSlot = 8, Checkpoint = 12, SuperLifeOrb = 20, Mainframe = 24, HudMessage = 65, Puck = 1;
 
         readonly ushort[,] _tiles;

@@ -15,6 +15,7 @@ public class HomingTurretBullet : Entity
 
     public AudioClip dieSound;
 	public float bulletSpeed;
+	public bool Dead;
     private float counter;
     private float widthScale = 0;
     private float overlayAngle1;
