@@ -28,10 +28,9 @@ namespace Player
         /// </summary>
         static int MapHeight(int levelNum)
         {
-            TextAsset level = Resources.Load(UserSettings.I.GetSceneName(levelNum) + "-level.level") as TextAsset;
-            TextAsset tiles = Resources.Load(UserSettings.I.GetSceneName(levelNum) + "-main.tilemap") as TextAsset;
-            if (level == null || tiles == null) return 0;
-            return (tiles.bytes[4] << 8) | tiles.bytes[5];
+            DataInputStream tiles = DataStreamManager.LoadResourceStream(UserSettings.I.GetSceneName(levelNum) + "-main.tilemap", 256);
+            tiles.ReadUInt16();
+            return tiles.ReadUInt16();
         }
 
         static void MainCamera()

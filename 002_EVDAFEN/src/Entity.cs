@@ -133,16 +133,34 @@ public class Entity : MonoBehaviour, IFreezable
 
 	#region Pooling
 
+	/// <summary>
+	/// While pooled, the entity's colliders are off, so what waits in the pool touches nothing.
+	/// </summary>
 	public virtual void OnTakenFromPool()
 	{
 		IsPooled = false;
 		_postInitialized = false;
+		foreach (Collider c in _pooledColliders)
+		{
+			c.enabled = true;
+		}
+		_pooledColliders.Clear();
 	}
 
 	public virtual void OnReturnedToPool()
 	{
 		IsPooled = true;
+		foreach (Collider c in GetComponentsInChildren<Collider>())
+		{
+			if (c.enabled)
+			{
+				c.enabled = false;
+				_pooledColliders.Add(c);
+			}
+		}
 	}
+
+	private List<Collider> _pooledColliders = new List<Collider>();
 
 	#endregion
 
@@ -180,11 +198,12 @@ public class Entity : MonoBehaviour, IFreezable
 	#endregion
 
 	/// <summary>
-	/// Turns off an entity that is kept alive; an override may ignore the request.
+	/// Turns off an entity placed by the level that is kept alive; an override may ignore the
+	/// request. What the pools hand out stays.
 	/// </summary>
 	public virtual void DisableAlwaysAliveAndKeepaliveEntities()
 	{
-		if (alwaysAlive || keepalive)
+		if (isCreatedFromLevel && (alwaysAlive || keepalive))
 		{
 			gameObject.SetActive(false);
 		}

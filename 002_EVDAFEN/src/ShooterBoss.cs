@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The boss that ends the Starfighter mode. Only what others ask of it is here: the level's one
-/// boss (Instance) and the morph it leaves for the Starfighter at the end (CreateEndMorph); its
-/// fight belongs to the Starfighter mode. The Starfighter ramming it does not hurt it.
+/// The boss that ends the Starfighter mode: the level's one boss (Instance), which the
+/// Starfighter's bullets wear down and ramming it does not hurt. Beaten, it ends the mode (OnDie)
+/// and leaves the morph the Starfighter fades in over it (CreateEndMorph).
 /// </summary>
 public class ShooterBoss : Enemy
 {
@@ -27,6 +27,22 @@ public class ShooterBoss : Enemy
 		{
 			Instance = null;
 		}
+	}
+
+	/// <summary>
+	/// Beaten, the boss raises its dieFlag and is no longer touched; the vessel morphs over it
+	/// (Vessel.EndMorph), and a magnet slot laid at the boss pulls the vessel in and raises the
+	/// slotted-in flag (97).
+	/// </summary>
+	protected override void OnDie(RotationAngle r)
+	{
+		base.OnDie(r);
+		collider.enabled = false;
+		World.TriggerFlag(dieFlag);
+		World.vessel.EndMorph();
+		GameObject slot = LevelEP2Runtime.Instatiate("Assets/Prefabs/Entities/MagnetVesselSlotEntity.prefab");
+		slot.transform.parent = transform.parent;
+		slot.GetComponent<MagnetVesselSlotEntity>().InitWithWorldEndSequence(transform.position);
 	}
 
 	/// <summary>

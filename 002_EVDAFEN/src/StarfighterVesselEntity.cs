@@ -35,6 +35,11 @@ public class StarfighterVesselEntity : Vessel
 	private static int[] spriteIds;
 	private bool godMode;
 
+	/// <summary>
+	/// Whether the ship is out for shield pickups; the respawn entity raises it as it spawns the ship.
+	/// </summary>
+	public bool IsLookingForShield { get; set; }
+
 	private Vector3 bossPos
 	{
 		get

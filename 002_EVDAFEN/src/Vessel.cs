@@ -66,7 +66,8 @@ public class Vessel : Entity
 	}
 
 	/// <summary>
-	/// The vessel placed by the level becomes World.vessel and starts the level's counts.
+	/// The vessel placed by the level, or the first one brought into play where the level places
+	/// none (the Starfighter's), becomes World.vessel and starts the level's counts.
 	/// </summary>
 	public override bool PostInit()
 	{
@@ -74,7 +75,7 @@ public class Vessel : Entity
 		{
 			return true;
 		}
-		if (isCreatedFromLevel)
+		if (isCreatedFromLevel || World.vessel == null)
 		{
 			World.vessel = this;
 			_livesLeft = StartLives;
@@ -83,6 +84,13 @@ public class Vessel : Entity
 			_livesLostOnThisLevel = 0;
 		}
 		return false;
+	}
+
+	/// <summary>
+	/// The vessel stays in play when the kept-alive entities are turned off.
+	/// </summary>
+	public override void DisableAlwaysAliveAndKeepaliveEntities()
+	{
 	}
 
 	public bool WantsSuperLifeOrbWithMaxLives(int pMaxLives)

@@ -170,6 +170,7 @@ public class World : MonoBehaviour
         isInMatrixMode = MatrixMode;        
         distortionShader = DistortionShader;
         isEndOfMatrix = false;
+        Layers = null;
 
         CameraManager = gameObject.GetOrAddComponent<CameraManager>();
         Flags = new Hashtable();        
