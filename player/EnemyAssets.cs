@@ -44,41 +44,8 @@ namespace Player
             add(LevelScene.Prefab<TurnerEnemyEntity>("TurnerEnemyEntity", e =>
             {
                 ShooterEnemy(e, "Entity_enemy_shooter_one/", 16);
-                Frames("Entity_enemy_shooter_one_red/", 16);
+                Ui.Frames("Entity_enemy_shooter_one_red/", 16);
             }), 5);
-        }
-
-        static void Frames(string name, int count)
-        {
-            for (int i = 0; i < count; i++) Ui.SpriteId(name + i);
-        }
-
-        static tk2dSprite Sprite(string name, Transform parent, string sprite, float x = 0f, float y = 0f, float z = 0f)
-        {
-            return Ui.Sprite<tk2dSprite>(Ui.Obj(name, parent, x, y, z), sprite);
-        }
-
-        static T Trigger<T>(GameObject go) where T : Collider
-        {
-            T c = go.AddComponent<T>();
-            c.isTrigger = true;
-            return c;
-        }
-
-        static Rigidbody Body(GameObject go, bool kinematic)
-        {
-            Rigidbody body = go.AddComponent<Rigidbody>();
-            body.useGravity = false;
-            body.isKinematic = kinematic;
-            body.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
-            return body;
-        }
-
-        static LightEntity Light(Transform parent)
-        {
-            GameObject go = Ui.Obj("Light", parent);
-            Ui.Sprite<tk2dSprite>(go, "Light");
-            return go.AddComponent<LightEntity>();
         }
 
         /// <summary>
@@ -87,28 +54,28 @@ namespace Player
         /// </summary>
         static Cthulhu Cthulhu()
         {
-            Frames("cthulhu-arms/", 7);
-            Frames("cthulhu-lights/", 12);
+            Ui.Frames("cthulhu-arms/", 7);
+            Ui.Frames("cthulhu-lights/", 12);
             Ui.SpriteId("cthulhu-head/1");
             return LevelScene.Prefab<Cthulhu>("Cthulhu", c =>
             {
                 c.gameObject.AddComponent<SphereCollider>().radius = 64f;
-                c.Head = Sprite("Head", c.transform, "cthulhu-head/0");
-                c.LeftEye = Sprite("LeftEye", c.transform, "cthulhu-eye", -24f, 16f);
-                c.RightEye = Sprite("RightEye", c.transform, "cthulhu-eye", 24f, 16f);
+                c.Head = Ui.SpriteChild("Head", c.transform, "cthulhu-head/0");
+                c.LeftEye = Ui.SpriteChild("LeftEye", c.transform, "cthulhu-eye", -24f, 16f);
+                c.RightEye = Ui.SpriteChild("RightEye", c.transform, "cthulhu-eye", 24f, 16f);
                 c.LeftEye.color = c.RightEye.color = new Color(1f, 1f, 1f, 0f);
                 GameObject arm = Ui.Obj("Arm", c.transform);
                 c.arm1 = arm.AddComponent<CthulhuArm>();
                 GameObject bar = Ui.Obj("Bar0", arm.transform);
                 CthulhuBar cthulhuBar = bar.AddComponent<CthulhuBar>();
-                BoxCollider barCollider = Trigger<BoxCollider>(bar);
+                BoxCollider barCollider = Ui.Trigger<BoxCollider>(bar);
                 barCollider.center = new Vector3(0f, 50f, 0f);
                 barCollider.size = new Vector3(24f, 80f, Height);
-                Sprite("Bar", bar.transform, "cthulhu-arms/1", 0f, 50f);
+                Ui.SpriteChild("Bar", bar.transform, "cthulhu-arms/1", 0f, 50f);
                 GameObject joint = Ui.Obj("Joint", bar.transform, 0f, 100f, 0f);
                 cthulhuBar.Joint = Ui.Sprite<tk2dSprite>(joint, "cthulhu-lights/8");
-                Trigger<SphereCollider>(joint).radius = 20f;
-                joint.AddComponent<CthulhuJoint>().light = Light(joint.transform);
+                Ui.Trigger<SphereCollider>(joint).radius = 20f;
+                joint.AddComponent<CthulhuJoint>().light = Ui.Light(joint.transform);
                 c.arm1.Bars = new CthulhuBar[] { cthulhuBar, null, null };
             });
         }
@@ -122,12 +89,12 @@ namespace Player
             foreach (string name in new[] { "murty_2", "murty_3", "murty_broken", "murty_ring1" }) Ui.SpriteId(name);
             return LevelScene.Prefab<MurtyHellicasterEntity>("MurtyHellicasterEntity", m =>
             {
-                Body(m.gameObject, false).mass = 10f;
+                Ui.Body(m.gameObject, false).mass = 10f;
                 m.gameObject.AddComponent<SphereCollider>().radius = 40f;
-                m.body = Sprite("Body", m.transform, "murty_1");
-                m.eye = Sprite("Eye", m.transform, "murty_eye");
-                m.spikesAroundBody = Sprite("Spikes", m.transform, "murty_spikes");
-                m.warningLights = Sprite("WarningLights", m.transform, "murty_warninglights");
+                m.body = Ui.SpriteChild("Body", m.transform, "murty_1");
+                m.eye = Ui.SpriteChild("Eye", m.transform, "murty_eye");
+                m.spikesAroundBody = Ui.SpriteChild("Spikes", m.transform, "murty_spikes");
+                m.warningLights = Ui.SpriteChild("WarningLights", m.transform, "murty_warninglights");
                 m.ring = Ui.Obj("Ring", m.transform);
                 m.ring.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
                 Ui.Sprite<tk2dSprite>(m.ring, "murty_ring0");
@@ -150,23 +117,23 @@ namespace Player
         {
             GameObject go = Ui.Obj(name, attachment);
             go.transform.localRotation = Quaternion.Euler(0f, turn, 0f);
-            BoxCollider armCollider = Trigger<BoxCollider>(go);
+            BoxCollider armCollider = Ui.Trigger<BoxCollider>(go);
             armCollider.center = new Vector3(-30f, 0f, 0f);
             armCollider.size = new Vector3(60f, Height, 10f);
             MurtyArm arm = go.AddComponent<MurtyArm>();
-            arm.innerBody = Sprite("InnerBody", go.transform, "murty_innerbody");
+            arm.innerBody = Ui.SpriteChild("InnerBody", go.transform, "murty_innerbody");
             GameObject hand = Ui.Obj("Hand", go.transform);
-            Trigger<SphereCollider>(hand).radius = 14f;
+            Ui.Trigger<SphereCollider>(hand).radius = 14f;
             arm.Hand = hand.AddComponent<MurtyHand>();
-            arm.Hand.outerBody = Sprite("OuterBody", hand.transform, "murty_outerbody");
+            arm.Hand.outerBody = Ui.SpriteChild("OuterBody", hand.transform, "murty_outerbody");
             GameObject blade = Ui.Obj("Blade", hand.transform);
-            BoxCollider bladeCollider = Trigger<BoxCollider>(blade);
+            BoxCollider bladeCollider = Ui.Trigger<BoxCollider>(blade);
             bladeCollider.center = new Vector3(0f, 0f, 24f);
             bladeCollider.size = new Vector3(8f, Height, 48f);
             Ui.Sprite<tk2dSprite>(blade, "murty_blade");
             arm.Hand.blade = blade.AddComponent<MurtyBlade>();
             GameObject spike = Ui.Obj("Spike", hand.transform);
-            Trigger<SphereCollider>(spike).radius = 18f;
+            Ui.Trigger<SphereCollider>(spike).radius = 18f;
             Ui.Sprite<tk2dSprite>(spike, "murty_spike");
             arm.Hand.spike = spike.AddComponent<MurtySpike>();
             return arm;
@@ -179,13 +146,13 @@ namespace Player
         static Fish Fish()
         {
             Ui.SpriteId("fish-head/1");
-            Frames("fish-bone/", 8);
-            Frames("fish-parts/", 20);
+            Ui.Frames("fish-bone/", 8);
+            Ui.Frames("fish-parts/", 20);
             return LevelScene.Prefab<Fish>("Fish", f =>
             {
-                Body(f.gameObject, false);
+                Ui.Body(f.gameObject, false);
                 f.gameObject.AddComponent<SphereCollider>().radius = 28f;
-                f.Head = Sprite("Head", f.transform, "fish-head/0");
+                f.Head = Ui.SpriteChild("Head", f.transform, "fish-head/0");
                 f.attackSound = new AudioClip[0];
                 f.dieSound = new AudioClip[0];
                 f.injuredSound = new AudioClip[0];
@@ -193,11 +160,11 @@ namespace Player
                 for (int i = 0; i < 4; i++)
                 {
                     GameObject go = Ui.Obj("FishPart" + i, f.transform, 0f, 0f, -75f * (i + 1));
-                    Body(go, true);
+                    Ui.Body(go, true);
                     go.AddComponent<SphereCollider>().radius = 24f;
                     FishPart part = go.AddComponent<FishPart>();
-                    part.Bone = Sprite("Bone", go.transform, "fish-bone/" + i);
-                    part.Cap = Sprite("Cap", go.transform, "fish-parts/0");
+                    part.Bone = Ui.SpriteChild("Bone", go.transform, "fish-bone/" + i);
+                    part.Cap = Ui.SpriteChild("Cap", go.transform, "fish-parts/0");
                     f.part[i] = part;
                 }
             });
@@ -209,24 +176,24 @@ namespace Player
         /// </summary>
         static HomingTurret HomingTurret()
         {
-            Frames("homingturret/", 12);
-            Frames("homingturret_tower/", 7);
+            Ui.Frames("homingturret/", 12);
+            Ui.Frames("homingturret_tower/", 7);
             HomingTurretBullet bullet = LevelScene.Prefab<HomingTurretBullet>("HomingTurretBullet", b =>
             {
-                Body(b.gameObject, false);
+                Ui.Body(b.gameObject, false);
                 CapsuleCollider c = b.gameObject.AddComponent<CapsuleCollider>();
                 c.radius = 8f;
                 c.height = 16f;
-                b.Fire = Sprite("Fire", b.transform, "homingturretbullet_fire");
-                b.Overlay = Sprite("Overlay", b.transform, "homingturretbullet_overlay");
-                b.Overlay2 = Sprite("Overlay2", b.transform, "homingturretbullet_overlay2");
+                b.Fire = Ui.SpriteChild("Fire", b.transform, "homingturretbullet_fire");
+                b.Overlay = Ui.SpriteChild("Overlay", b.transform, "homingturretbullet_overlay");
+                b.Overlay2 = Ui.SpriteChild("Overlay2", b.transform, "homingturretbullet_overlay2");
             });
             return LevelScene.Prefab<HomingTurret>("HomingTurretEntity", t =>
             {
                 t.gameObject.AddComponent<SphereCollider>().radius = 24f;
                 t.Base = Ui.Sprite<tk2dSprite>(t.gameObject, "homingturret/0");
-                t.Turret = Sprite("Tower", t.transform, "homingturret_tower/0");
-                t.Fire = Sprite("Fire", t.transform, "homingturret_fire");
+                t.Turret = Ui.SpriteChild("Tower", t.transform, "homingturret_tower/0");
+                t.Fire = Ui.SpriteChild("Fire", t.transform, "homingturret_fire");
                 t.BulletPrefab = bullet;
             });
         }
@@ -238,15 +205,15 @@ namespace Player
         {
             foreach (string colour in new[] { "red", "blue", "green" })
             {
-                Frames("entity_generator_" + colour + "/", 4);
-                Frames("entity_generator_desert_" + colour + "/", 4);
+                Ui.Frames("entity_generator_" + colour + "/", 4);
+                Ui.Frames("entity_generator_desert_" + colour + "/", 4);
             }
             return LevelScene.Prefab<Generator>("GeneratorEntity", g =>
             {
                 g.gameObject.AddComponent<BoxCollider>().size = new Vector3(64f, 64f, Height);
-                g.Gfx = Sprite("Gfx", g.transform, "entity_generator_red/0");
-                g.PulseSprite = Sprite("Pulse", g.transform, "entity_generator_pulse");
-                g.lightEntity = Light(g.transform);
+                g.Gfx = Ui.SpriteChild("Gfx", g.transform, "entity_generator_red/0");
+                g.PulseSprite = Ui.SpriteChild("Pulse", g.transform, "entity_generator_pulse");
+                g.lightEntity = Ui.Light(g.transform);
             });
         }
 
@@ -267,7 +234,7 @@ namespace Player
         {
             return LevelScene.Prefab<T>(name, w =>
             {
-                CapsuleCollider reach = Trigger<CapsuleCollider>(w.gameObject);
+                CapsuleCollider reach = Ui.Trigger<CapsuleCollider>(w.gameObject);
                 reach.direction = 2;
                 Shadowed(Ui.Obj("Hub", w.transform), "windmill_hub");
                 w.Arms = Ui.Obj("Arms", w.transform);
@@ -279,8 +246,8 @@ namespace Player
             foreach (string name in new[] { "themerdinator/0", "themerdinator_desert/0", "themerdinator_desert/1" }) Ui.SpriteId(name);
             return LevelScene.Prefab<TheMerdinatorEntity>("TheMerdinatorEntity", m =>
             {
-                m.Base = Sprite("Base", m.transform, "themerdinator/1");
-                m.AnimatedGfx = Sprite("AnimatedGfx", m.transform, "themerdinator/0");
+                m.Base = Ui.SpriteChild("Base", m.transform, "themerdinator/1");
+                m.AnimatedGfx = Ui.SpriteChild("AnimatedGfx", m.transform, "themerdinator/0");
             });
         }
 
@@ -289,10 +256,10 @@ namespace Player
         /// </summary>
         static void ShooterEnemy(ShooterEnemyEntity e, string frames, int count)
         {
-            Frames(frames, count);
-            Body(e.gameObject, true);
-            Trigger<SphereCollider>(e.gameObject).radius = 16f;
-            Sprite("Sprite", e.transform, frames + "0");
+            Ui.Frames(frames, count);
+            Ui.Body(e.gameObject, true);
+            Ui.Trigger<SphereCollider>(e.gameObject).radius = 16f;
+            Ui.SpriteChild("Sprite", e.transform, frames + "0");
         }
     }
 }

@@ -119,13 +119,13 @@ namespace Player
             {
                 Ui.Animated(Ui.Obj("Sprite", p.transform), "Particle", "Particle-blue", "Particle-deathexplosion", "Particle2", "Particle_explosion",
                     "Particle-red", "Particle_debris1", "Particle_debris2", "Particle_debris3", "Particle_sparks");
-                p.lightEntity = Light(p.transform);
+                p.lightEntity = Ui.Light(p.transform);
             }), 5);
             add(Prefab<Waypoint>("Waypoint", p => Ui.Sprite<tk2dSprite>(Ui.Obj("Arrow", p.transform), "Waypoint")), 3);
             add(Prefab<VesselBullet>("VesselBullet", p =>
             {
                 Ui.Animated(Ui.Obj("Sprite", p.transform), "VesselBulletred", "VesselBulletblue", "VesselBulletgreen");
-                p.lightEntity = Light(p.transform);
+                p.lightEntity = Ui.Light(p.transform);
             }), 1);
             add(Prefab<VesselNormalSpawnEntity>("VesselNormalSpawnEntity", null), 1);
             add(Prefab<VesselMatrixSpawnEntity>("VesselMatrixSpawnEntity", p =>
@@ -165,13 +165,6 @@ namespace Player
             return Prefab<T>(name, p => Ui.Animated(Ui.Obj("Sprite", p.transform), clips));
         }
 
-        static LightEntity Light(Transform parent)
-        {
-            GameObject go = Ui.Obj("Light", parent);
-            Ui.Sprite<tk2dSprite>(go, "Light");
-            return go.AddComponent<LightEntity>();
-        }
-
         /// <summary>
         /// The prefabs the level loader asks LevelAssets for, by name. The loader turns entities to
         /// face down, so an entity's local y points along the level (world z) and its local z is
@@ -188,25 +181,25 @@ namespace Player
             add(Vessel());
             add(Prefab<LifeOrb>("LifeOrbEntity", p =>
             {
-                Trigger(p.gameObject, 16f);
+                Ui.Trigger<SphereCollider>(p.gameObject).radius = 16f;
                 Ui.Animated(Ui.Obj("Sprite", p.transform), "LifeOrb");
             }));
             add(Prefab<SuperLifeOrb>("SuperLifeOrbEntity", p =>
             {
-                Trigger(p.gameObject, 20f);
+                Ui.Trigger<SphereCollider>(p.gameObject).radius = 20f;
                 Ui.Animated(Ui.Obj("Sprite", p.transform), "SuperLifeOrb");
             }));
             add(Prefab<Checkpoint>("CheckpointEntity", p =>
             {
-                Trigger(p.gameObject, new Vector3(320f, 32f, 256f));
+                Ui.Trigger<BoxCollider>(p.gameObject).size = new Vector3(320f, 32f, 256f);
                 GameObject shield = Ui.Obj("Shield", p.transform, 0f, 40f, 0f);
                 Ui.Sprite<tk2dSprite>(shield, "Shield");
-                Trigger(shield, 16f);
+                Ui.Trigger<SphereCollider>(shield).radius = 16f;
                 shield.AddComponent<Shield>();
             }));
             add(Prefab<Mainframe>("MainframeEntity", p =>
             {
-                Trigger(p.gameObject, new Vector3(192f, 400f, 256f));
+                Ui.Trigger<BoxCollider>(p.gameObject).size = new Vector3(192f, 400f, 256f);
                 Ui.Sprite<tk2dSprite>(Ui.Obj("Sprite", p.transform), "Mainframe");
             }));
             add(Prefab<Door>("DoorEntity", p =>
@@ -219,14 +212,13 @@ namespace Player
             add(Prefab<Puck>("PuckEntity", p =>
             {
                 p.tag = Constants.TagPuck;
-                p.gameObject.AddComponent<Rigidbody>().useGravity = false;
-                p.rigidbody.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
+                Ui.Body(p.gameObject, false);
                 p.gameObject.AddComponent<SphereCollider>().radius = 16f;
                 Ui.Sprite<tk2dSprite>(Ui.Obj("Sprite", p.transform), "puck/0");
             }));
             add(Prefab<PuckSlot>("PuckSlotEntity", p =>
             {
-                Trigger(p.gameObject, 32f);
+                Ui.Trigger<SphereCollider>(p.gameObject).radius = 32f;
                 Ui.Sprite<tk2dSprite>(Ui.Obj("Sprite", p.transform), "puck/0");
                 Ui.SpriteId("puck/1");
             }));
@@ -247,20 +239,6 @@ namespace Player
             });
         }
 
-        static void Trigger(GameObject go, float radius)
-        {
-            SphereCollider c = go.AddComponent<SphereCollider>();
-            c.radius = radius;
-            c.isTrigger = true;
-        }
-
-        static void Trigger(GameObject go, Vector3 size)
-        {
-            BoxCollider c = go.AddComponent<BoxCollider>();
-            c.size = size;
-            c.isTrigger = true;
-        }
-
         static StandardVessel Vessel()
         {
             return Prefab<StandardVessel>("StandardVesselEntity", v =>
@@ -268,9 +246,7 @@ namespace Player
                 GameObject go = v.gameObject;
                 go.tag = Constants.TagPlayer;
                 go.layer = Constants.LayerVessel;
-                Rigidbody body = go.AddComponent<Rigidbody>();
-                body.useGravity = false;
-                body.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
+                Ui.Body(go, false);
                 go.AddComponent<SphereCollider>().radius = 20f;
                 v.Gfx = Ui.Obj("Gfx", go.transform);
                 v.GfxPuck = Ui.Obj("Puck", v.Gfx.transform);
@@ -279,7 +255,7 @@ namespace Player
                 Ui.Animated(v.GfxShield, "Shield");
                 v.GfxEnergy = Ui.Obj("Energy", v.Gfx.transform);
                 Ui.Animated(v.GfxEnergy, "EnergyRed", "EnergyBlue", "EnergyGreen");
-                v.lightEntity = Light(go.transform);
+                v.lightEntity = Ui.Light(go.transform);
             });
         }
     }

@@ -24,18 +24,18 @@ namespace Player
 
             // Starfighter mode
             add(LevelScene.Prefab<StarfighterVesselRespawnEntity>("StarfighterVesselRespawnEntity", null));
-            add(LevelScene.Prefab<StarfighterBackgroundEntity>("StarfighterBackgroundEntity", b => Sprite("Sprite", b.transform, "starfighter_background")));
+            add(LevelScene.Prefab<StarfighterBackgroundEntity>("StarfighterBackgroundEntity", b => Ui.SpriteChild("Sprite", b.transform, "starfighter_background")));
             add(LevelScene.Prefab<StarfighterShieldPickupEntity>("StarfighterShieldPickupEntity", p =>
             {
-                Trigger<SphereCollider>(p.gameObject).radius = 16f;
-                Sprite("Sprite", p.transform, "starfighter_shield_pickup");
+                Ui.Trigger<SphereCollider>(p.gameObject).radius = 16f;
+                Ui.SpriteChild("Sprite", p.transform, "starfighter_shield_pickup");
             }));
             add(WeaponsPickup());
             add(ShooterBoss());
             add(LevelScene.Prefab<MagnetVesselSlotEntity>("MagnetVesselSlotEntity", s =>
             {
-                Trigger<SphereCollider>(s.gameObject).radius = 32f;
-                Sprite("Sprite", s.transform, "magnetslot");
+                Ui.Trigger<SphereCollider>(s.gameObject).radius = 32f;
+                Ui.SpriteChild("Sprite", s.transform, "magnetslot");
             }));
 
             // Matrix mode
@@ -49,7 +49,7 @@ namespace Player
             add(IntroShuttle());
             add(OutroShuttle());
             add(ElectroPuck());
-            add(LevelScene.Prefab<LargeBushEntity>("LargeBushEntity", b => Sprite("Sprite", b.transform, "largebush")));
+            add(LevelScene.Prefab<LargeBushEntity>("LargeBushEntity", b => Ui.SpriteChild("Sprite", b.transform, "largebush")));
 
             // Flag listeners and effects
             add(LevelScene.Prefab<LayerFaderEntity>("LayerFaderEntity", null));
@@ -59,15 +59,15 @@ namespace Player
             // alive, it is awake to register itself before play begins.
             add(LevelScene.Prefab<DarknessEntity>("DarknessEntity", d => d.keepalive = true));
             add(LevelScene.Prefab<LightEntity>("LightEntity", l => Ui.Sprite<tk2dSprite>(l.gameObject, "Light")));
-            add(LevelScene.Prefab<LightConeEntity>("LightConeEntity", l => Sprite("Cone", l.transform, "lightcone")));
+            add(LevelScene.Prefab<LightConeEntity>("LightConeEntity", l => Ui.SpriteChild("Cone", l.transform, "lightcone")));
             add(LevelScene.Prefab<FlareEntity>("FlareEntity", f =>
             {
-                Sprite("Flare", f.transform, "flare");
-                f.Streak = Sprite("Streak", f.transform, "flare_streak");
+                Ui.SpriteChild("Flare", f.transform, "flare");
+                f.Streak = Ui.SpriteChild("Streak", f.transform, "flare_streak");
             }));
-            add(LevelScene.Prefab<AnimatedCameraEntity>("AnimatedCameraEntity", c => Body(c.gameObject, true)));
+            add(LevelScene.Prefab<AnimatedCameraEntity>("AnimatedCameraEntity", c => Ui.Body(c.gameObject, true)));
             add(LevelScene.Prefab<DisableAlwaysAliveAndKeepaliveEntity>("DisableAlwaysAliveAndKeepaliveEntity",
-                d => Trigger<BoxCollider>(d.gameObject).size = new Vector3(64f, 64f, Height)));
+                d => Ui.Trigger<BoxCollider>(d.gameObject).size = new Vector3(64f, 64f, Height)));
         }
 
         /// <summary>
@@ -80,36 +80,10 @@ namespace Player
             add(LevelScene.Prefab<StarfighterBulletEntity>("StarfighterBulletEntity", b =>
             {
                 b.tag = Constants.TagBullet;
-                Trigger<SphereCollider>(b.gameObject).radius = 4f;
-                Sprite("Sprite", b.transform, "starfighter_bullet");
+                Ui.Trigger<SphereCollider>(b.gameObject).radius = 4f;
+                Ui.SpriteChild("Sprite", b.transform, "starfighter_bullet");
             }), 14);
             add(WeaponsPickup(), 2);
-        }
-
-        static void Frames(string name, int count)
-        {
-            for (int i = 0; i < count; i++) Ui.SpriteId(name + i);
-        }
-
-        static tk2dSprite Sprite(string name, Transform parent, string sprite)
-        {
-            return Ui.Sprite<tk2dSprite>(Ui.Obj(name, parent), sprite);
-        }
-
-        static T Trigger<T>(GameObject go) where T : Collider
-        {
-            T c = go.AddComponent<T>();
-            c.isTrigger = true;
-            return c;
-        }
-
-        static Rigidbody Body(GameObject go, bool kinematic)
-        {
-            Rigidbody body = go.AddComponent<Rigidbody>();
-            body.useGravity = false;
-            body.isKinematic = kinematic;
-            body.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
-            return body;
         }
 
         /// <summary>
@@ -119,17 +93,17 @@ namespace Player
         /// </summary>
         static StarfighterVesselEntity Starfighter()
         {
-            Frames("starfighter/", 13);
+            Ui.Frames("starfighter/", 13);
             return LevelScene.Prefab<StarfighterVesselEntity>("StarfighterVesselEntity", s =>
             {
                 s.tag = Constants.TagPlayer;
-                Body(s.gameObject, true);
-                Trigger<SphereCollider>(s.gameObject).radius = 16f;
-                s.sprite = Sprite("Sprite", s.transform, "starfighter/6");
-                s.thrustSprite = Sprite("Thrust", s.transform, "starfighter_thrust");
-                s.shieldSprite = Sprite("Shield", s.transform, "starfighter_shield");
+                Ui.Body(s.gameObject, true);
+                Ui.Trigger<SphereCollider>(s.gameObject).radius = 16f;
+                s.sprite = Ui.SpriteChild("Sprite", s.transform, "starfighter/6");
+                s.thrustSprite = Ui.SpriteChild("Thrust", s.transform, "starfighter_thrust");
+                s.shieldSprite = Ui.SpriteChild("Shield", s.transform, "starfighter_shield");
                 s.shieldSprite.renderer.enabled = false;
-                s.matrixSprite = Sprite("Matrix", s.transform, "starfighter_matrix");
+                s.matrixSprite = Ui.SpriteChild("Matrix", s.transform, "starfighter_matrix");
                 s.Gfx = s.sprite.gameObject;
                 s.GfxPuck = s.thrustSprite.gameObject;
             });
@@ -140,12 +114,12 @@ namespace Player
         /// </summary>
         static StarfighterWeaponsPickupEntity WeaponsPickup()
         {
-            Frames("starfighterweapons_pickup/", 16);
+            Ui.Frames("starfighterweapons_pickup/", 16);
             return LevelScene.Prefab<StarfighterWeaponsPickupEntity>("StarfighterWeaponsPickupEntity", p =>
             {
-                Trigger<SphereCollider>(p.gameObject).radius = 16f;
-                p.TwirlSprite = Sprite("Twirl", p.transform, "starfighterweapons_twirl");
-                p.Sprite = Sprite("Sprite", p.transform, "starfighterweapons_pickup/0");
+                Ui.Trigger<SphereCollider>(p.gameObject).radius = 16f;
+                p.TwirlSprite = Ui.SpriteChild("Twirl", p.transform, "starfighterweapons_twirl");
+                p.Sprite = Ui.SpriteChild("Sprite", p.transform, "starfighterweapons_pickup/0");
             });
         }
 
@@ -155,12 +129,12 @@ namespace Player
         /// </summary>
         static ShooterBoss ShooterBoss()
         {
-            EndMorph morph = LevelScene.Prefab<EndMorph>("EndMorph", m => m.sprite = Sprite("Sprite", m.transform, "shooterboss_endmorph"));
+            EndMorph morph = LevelScene.Prefab<EndMorph>("EndMorph", m => m.sprite = Ui.SpriteChild("Sprite", m.transform, "shooterboss_endmorph"));
             return LevelScene.Prefab<ShooterBoss>("ShooterBoss", b =>
             {
-                Body(b.gameObject, true);
-                Trigger<SphereCollider>(b.gameObject).radius = 64f;
-                Sprite("Sprite", b.transform, "shooterboss");
+                Ui.Body(b.gameObject, true);
+                Ui.Trigger<SphereCollider>(b.gameObject).radius = 64f;
+                Ui.SpriteChild("Sprite", b.transform, "shooterboss");
                 b.removeFromWorldOnDeath = false;
                 b.EndMorphPrefab = morph;
             });
@@ -175,9 +149,9 @@ namespace Player
         {
             return LevelScene.Prefab<MatrixChaser>("MatrixChaser", c =>
             {
-                Body(c.gameObject, true);
-                Trigger<BoxCollider>(c.gameObject).size = new Vector3(64f, Height, 32f);
-                tk2dSprite sprite = Sprite("Sprite", c.transform, "matrixchaser");
+                Ui.Body(c.gameObject, true);
+                Ui.Trigger<BoxCollider>(c.gameObject).size = new Vector3(64f, Height, 32f);
+                tk2dSprite sprite = Ui.SpriteChild("Sprite", c.transform, "matrixchaser");
                 sprite.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh
                 {
                     vertices = new[] { new Vector3(-32f, 0f, -16f), new Vector3(32f, 0f, -16f), new Vector3(32f, 0f, 16f), new Vector3(-32f, 0f, 16f) }
@@ -193,9 +167,9 @@ namespace Player
             return LevelScene.Prefab<MovingObstacle>(name, o =>
             {
                 o.isVertical = vertical;
-                Body(o.gameObject, true);
+                Ui.Body(o.gameObject, true);
                 o.gameObject.AddComponent<BoxCollider>().size = new Vector3(64f, 64f, Height);
-                Sprite("Sprite", o.transform, vertical ? "movingobstacle_vertical" : "movingobstacle");
+                Ui.SpriteChild("Sprite", o.transform, vertical ? "movingobstacle_vertical" : "movingobstacle");
             });
         }
 
@@ -204,11 +178,11 @@ namespace Player
         /// </summary>
         static FlipFloorEntity FlipFloor()
         {
-            Frames("flipfloor/", 32);
+            Ui.Frames("flipfloor/", 32);
             return LevelScene.Prefab<FlipFloorEntity>("FlipFloorEntity", f =>
             {
-                Trigger<BoxCollider>(f.gameObject).size = new Vector3(64f, 64f, Height);
-                f.Sprite = Sprite("Sprite", f.transform, "flipfloor/7");
+                Ui.Trigger<BoxCollider>(f.gameObject).size = new Vector3(64f, 64f, Height);
+                f.Sprite = Ui.SpriteChild("Sprite", f.transform, "flipfloor/7");
             });
         }
 
@@ -220,7 +194,7 @@ namespace Player
         {
             return LevelScene.Prefab<Treadmill>("TreadmillEntity", t =>
             {
-                Trigger<BoxCollider>(t.gameObject);
+                Ui.Trigger<BoxCollider>(t.gameObject);
                 t.originalSprite = Ui.Animated(Ui.Obj("Tile", t.transform));
                 t.originalSprite.spriteId = Ui.SpriteId("treadmill");
             });
@@ -249,11 +223,11 @@ namespace Player
             {
                 s.freezable = false;
                 s.gameObject.AddComponent<Animation>();
-                Trigger<BoxCollider>(s.gameObject).size = new Vector3(96f, 96f, Height);
-                s.GfxShuttle = Sprite("Shuttle", s.transform, "outroshuttle").gameObject;
-                s.GfxShuttleLeft = Sprite("Left", s.transform, "outroshuttle_left").gameObject;
+                Ui.Trigger<BoxCollider>(s.gameObject).size = new Vector3(96f, 96f, Height);
+                s.GfxShuttle = Ui.SpriteChild("Shuttle", s.transform, "outroshuttle").gameObject;
+                s.GfxShuttleLeft = Ui.SpriteChild("Left", s.transform, "outroshuttle_left").gameObject;
                 s.GfxShuttleLeft.transform.localPosition = new Vector3(-168f, 64f, 0f);
-                s.GfxShuttleRight = Sprite("Right", s.transform, "outroshuttle_right").gameObject;
+                s.GfxShuttleRight = Ui.SpriteChild("Right", s.transform, "outroshuttle_right").gameObject;
                 s.GfxShuttleRight.transform.localPosition = new Vector3(100f, 64f, 0f);
             });
         }
@@ -263,13 +237,13 @@ namespace Player
         /// </summary>
         static ElectroPuckEntity ElectroPuck()
         {
-            Frames("electropuck/", 4);
+            Ui.Frames("electropuck/", 4);
             return LevelScene.Prefab<ElectroPuckEntity>("ElectroPuck", p =>
             {
                 p.tag = Constants.TagElectroPuck;
-                Body(p.gameObject, false);
+                Ui.Body(p.gameObject, false);
                 p.gameObject.AddComponent<SphereCollider>().radius = 16f;
-                Sprite("Sprite", p.transform, "electropuck/0");
+                Ui.SpriteChild("Sprite", p.transform, "electropuck/0");
             });
         }
     }

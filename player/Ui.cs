@@ -79,6 +79,48 @@ namespace Player
             return s;
         }
 
+        /// <summary>
+        /// A child holding a sprite.
+        /// </summary>
+        public static tk2dSprite SpriteChild(string name, Transform parent, string sprite, float x = 0f, float y = 0f, float z = 0f)
+        {
+            return Sprite<tk2dSprite>(Obj(name, parent, x, y, z), sprite);
+        }
+
+        /// <summary>
+        /// Names the sprites name + 0 to name + (count - 1) in the collection.
+        /// </summary>
+        public static void Frames(string name, int count)
+        {
+            for (int i = 0; i < count; i++) SpriteId(name + i);
+        }
+
+        public static T Trigger<T>(GameObject go) where T : Collider
+        {
+            T c = go.AddComponent<T>();
+            c.isTrigger = true;
+            return c;
+        }
+
+        /// <summary>
+        /// A body moving in the level's plane: no gravity, no turning, no height change.
+        /// </summary>
+        public static Rigidbody Body(GameObject go, bool kinematic)
+        {
+            Rigidbody body = go.AddComponent<Rigidbody>();
+            body.useGravity = false;
+            body.isKinematic = kinematic;
+            body.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
+            return body;
+        }
+
+        public static LightEntity Light(Transform parent)
+        {
+            GameObject go = Obj("Light", parent);
+            Sprite<tk2dSprite>(go, "Light");
+            return go.AddComponent<LightEntity>();
+        }
+
         public static tk2dSpriteAnimation Clips(params string[] names)
         {
             tk2dSpriteAnimation library = new tk2dSpriteAnimation();
