@@ -177,7 +177,7 @@ public class Entity : MonoBehaviour, IFreezable
 	void CheckFreeze()
 	{
 		if (IsFrozen || !freezable || alwaysAlive || keepalive || IsPooled || !isCreatedFromLevel || World.cameraFollow == null
-			|| GetType().GetMethod("Defrost").DeclaringType != typeof(Entity))
+			|| FreezesItself(GetType()))
 		{
 			return;
 		}
@@ -187,6 +187,19 @@ public class Entity : MonoBehaviour, IFreezable
 			enabled = false;
 			World.FreezeManager.AddToFrozenObjects(this);
 		}
+	}
+
+	private static Dictionary<System.Type, bool> _freezesItself = new Dictionary<System.Type, bool>();
+
+	private static bool FreezesItself(System.Type pType)
+	{
+		bool own;
+		if (!_freezesItself.TryGetValue(pType, out own))
+		{
+			own = pType.GetMethod("Defrost").DeclaringType != typeof(Entity);
+			_freezesItself[pType] = own;
+		}
+		return own;
 	}
 
 	public void Defrost()
