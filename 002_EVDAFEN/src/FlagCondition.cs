@@ -19,8 +19,6 @@ public class FlagCondition : IDisposable
 		World.GetTrigger(_flag).Changed += OnChanged;
 	}
 
-	public bool IsMet { get { return _met; } }
-
 	private void OnChanged(int pValue)
 	{
 		if (_met || pValue < _count)

@@ -32,8 +32,6 @@ public class Pool<T> : IPool<T>
 		}
 	}
 
-	public int Available { get { return _available.Count; } }
-
 	public T Take()
 	{
 		if (_available.Count > 0)

@@ -27,11 +27,6 @@ public class ScriptManager
 		_scripts[pName] = pCommands;
 	}
 
-	public bool HasScript(string pName)
-	{
-		return _scripts.ContainsKey(pName);
-	}
-
 	public void RunScript(string pName, bool pIsRestart)
 	{
 		List<string> commands;

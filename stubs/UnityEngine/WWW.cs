@@ -107,11 +107,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// Stand-in's own: blocks until the request ends (for tests and the player).
-        /// </summary>
-        public void Wait() { _task.Wait(); }
-
         public void Dispose() { }
 
         public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
