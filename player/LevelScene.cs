@@ -70,7 +70,7 @@ namespace Player
             GameOverScreen gameOver = Screen<GameOverScreen>("GameOverScreen", go.transform, "GetLives", "GameOverMainMenu", "Continue", "Retry");
             gameOver.CountdownLabel = Ui.Text("Countdown", gameOver.transform, 0f, 140f).GetComponent<tk2dTextMesh>();
             gameOver.Description = Ui.Text("Description", gameOver.transform, 0f, 170f).GetComponent<tk2dTextMesh>();
-            RemoveAdsScreen removeAds = Screen<RemoveAdsScreen>("RemoveAdsScreen", go.transform, "BuyRemoveAds", "Play", "RemoveAdsButton2", "RemoveAdsButton3");
+            RemoveAdsScreen removeAds = Screen<RemoveAdsScreen>("RemoveAdsScreen", go.transform, "BuyRemoveAds", "Play");
             removeAds.Description = Ui.Text("Description", removeAds.transform, 0f, 170f).GetComponent<tk2dTextMesh>();
         }
 
@@ -81,8 +81,8 @@ namespace Player
             screen.lblTitle = Ui.Text("Title", go.transform, 0f, 200f).gameObject;
             screen.btn0 = Ui.Button(buttons[0], go.transform, 0f, 60f);
             screen.btn1 = Ui.Button(buttons[1], go.transform, 0f, 10f);
-            screen.btn2 = Ui.Button(buttons[2], go.transform, 0f, -40f);
-            screen.btn3 = Ui.Button(buttons[3], go.transform, 0f, -90f);
+            if (buttons.Length > 2) screen.btn2 = Ui.Button(buttons[2], go.transform, 0f, -40f);
+            if (buttons.Length > 3) screen.btn3 = Ui.Button(buttons[3], go.transform, 0f, -90f);
             return screen;
         }
 
@@ -117,7 +117,7 @@ namespace Player
             add(Effect<ExplosionEntity>("Explosion", "Explosion"), 3);
             add(Prefab<Particle>("Particle", p =>
             {
-                Ui.Animated(Ui.Obj("Sprite", p.transform), "Particle", "Particle-blue", "Particle-deathexplosion", "Particle2", "Particle_explosion",
+                Ui.Animated(Ui.Obj("Sprite", p.transform), "Particle", "Particle-blue", "Particle-green", "Particle-deathexplosion", "Particle2", "Particle_explosion",
                     "Particle-red", "Particle_debris1", "Particle_debris2", "Particle_debris3", "Particle_sparks");
                 p.lightEntity = Ui.Light(p.transform);
             }), 5);
@@ -176,7 +176,11 @@ namespace Player
             List<LevelAssets.AssetEntry> list = new List<LevelAssets.AssetEntry>();
             System.Action<Component> add = c => list.Add(new LevelAssets.AssetEntry { Name = c.name, Prefab = c.transform });
             add(Prefab<ParallaxLayer>("ParallaxLayer", null));
-            add(Prefab<tk2dSprite>("tileset_main", p => p.collection = new tk2dSpriteCollectionData { name = "tileset_main" }));
+            add(Prefab<tk2dSprite>("tileset_main", p =>
+            {
+                p.collection = new tk2dSpriteCollectionData { name = "tileset_main" };
+                p.renderer.sharedMaterial = new Material((Shader)null);
+            }));
             add(Prefab<Transform>("MissingEntity", null));
             add(Vessel());
             add(Prefab<LifeOrb>("LifeOrbEntity", p =>

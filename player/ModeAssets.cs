@@ -76,10 +76,12 @@ namespace Player
         public static void AddToPool(Action<Entity, int> add)
         {
             add(Starfighter(), 1);
-            // As many bullets as StarfighterVesselRespawnEntity asks the pool for.
+            // As many bullets as StarfighterVesselRespawnEntity asks the pool for; a moving trigger
+            // carries a kinematic body, or it would touch no other trigger.
             add(LevelScene.Prefab<StarfighterBulletEntity>("StarfighterBulletEntity", b =>
             {
                 b.tag = Constants.TagBullet;
+                Ui.Body(b.gameObject, true);
                 Ui.Trigger<SphereCollider>(b.gameObject).radius = 4f;
                 Ui.SpriteChild("Sprite", b.transform, "starfighter_bullet");
             }), 14);

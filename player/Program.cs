@@ -17,9 +17,11 @@ namespace Player
         const string Help =
             "commands: look | tap <object or text> | touch <x> <y> | fingers <n> | key <KeyCode> | tilt <x> <y> |\n" +
             "          type <text> | answer <button> | net on|off | pause | resume | wait <seconds> | quit |\n" +
-            "          sphero on|off | sphero pair <name> | sphero fail | sphero tilt <x> <y> | sphero drop";
+            "          sphero on|off | sphero pair <name> | sphero fail | sphero tilt <x> <y> | sphero drop |\n" +
+            "          video <part watched, 0 to 1>|off | interstitial on|off";
 
         static string _scene;
+        static int _events;
 
         public static int Main(string[] args)
         {
@@ -38,6 +40,7 @@ namespace Player
                 try
                 {
                     Execute(line);
+                    if (UnityEngine.Debug.verbose) PrintEvents();
                 }
                 catch (Exception e) when (e is FormatException || e is ArgumentException)
                 {
@@ -66,6 +69,7 @@ namespace Player
         public static void Start()
         {
             Engine.SceneBuilder = Scenes.Build;
+            Engine.HasScene = Scenes.Has;
             Application.LoadLevel("MainMenu");
             Run(1f);
         }
@@ -78,11 +82,29 @@ namespace Player
             for (float t = 0f; t < seconds - 1E-4f && !Engine.QuitRequested; t += FrameTime)
             {
                 Engine.Frame(FrameTime);
+                if (UnityEngine.Debug.verbose) PrintEvents();
                 if (Application.loadedLevelName != _scene)
                 {
                     _scene = Application.loadedLevelName;
                     Console.WriteLine("[scene " + _scene + "]");
                 }
+            }
+        }
+
+        /// <summary>
+        /// Each metrics event recorded since the last call, with its parameters, one line each.
+        /// </summary>
+        static void PrintEvents()
+        {
+            for (; _events < FlurryAgent.events.Count; _events++)
+            {
+                FlurryEvent e = FlurryAgent.events[_events];
+                StringBuilder b = new StringBuilder("[metrics ").Append(e);
+                if (e.parameters != null)
+                {
+                    foreach (KeyValuePair<string, string> p in e.parameters) b.Append(' ').Append(p.Key).Append('=').Append(p.Value);
+                }
+                Console.WriteLine(b.Append(']'));
             }
         }
 
@@ -144,6 +166,13 @@ namespace Player
                     Sphero(arg);
                     Run(0.2f);
                     break;
+                case "video":
+                    VungleAndroid.videoAvailable = arg != "off";
+                    if (VungleAndroid.videoAvailable) VungleAndroid.watchedFraction = Mathf.Clamp01(float.Parse(arg, CultureInfo.InvariantCulture));
+                    break;
+                case "interstitial":
+                    Chartboost.adsAvailable = arg != "off";
+                    break;
                 case "wait":
                     Run(float.Parse(arg, CultureInfo.InvariantCulture));
                     break;
@@ -199,17 +228,20 @@ namespace Player
         }
 
         /// <summary>
-        /// The camera a script of this object would look through: one on it or above it, else the
-        /// "Hud Camera", else the main camera.
+        /// The camera that shows this object: one on it or above it, or beside it under a common
+        /// parent (the HUD's camera), else the main camera (the level's, for the course).
         /// </summary>
         static Camera CameraFor(Transform t)
         {
             for (Transform p = t; p != null; p = p.parent)
             {
                 if (p.camera != null && p.camera.enabled) return p.camera;
+                foreach (Transform child in p)
+                {
+                    if (child.camera != null && child.camera.enabled) return child.camera;
+                }
             }
-            GameObject hud = GameObject.Find("Hud Camera");
-            return hud != null && hud.camera != null ? hud.camera : Camera.main;
+            return Camera.main;
         }
 
         /// <summary>

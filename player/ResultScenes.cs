@@ -64,10 +64,7 @@ namespace Player
             screen.NameInput = Ui.Button("NameInput", result.transform, 0f, -75f);
             result.ClickToChange = Ui.Text("ClickToChange", result.transform, 0f, -105f).gameObject;
             screen.ResultGroup = result.gameObject;
-            foreach (string set in new[] { "Skillstars", "SkillstarsExpert", "SkillstarsLarge", "SkillstarsExpertLarge" })
-            {
-                for (int star = 0; star < 3; star++) Ui.SpriteId(set + "/" + star);
-            }
+            Stars("Skillstars", "SkillstarsExpert", "SkillstarsLarge", "SkillstarsExpertLarge");
             screen.ContinueButton = Ui.Button("Continue", root.transform, 0f, -190f);
             screen.SfxTick = Clip("Tick");
             screen.SfxStar = Clip("Star");
@@ -183,6 +180,17 @@ namespace Player
         }
 
         /// <summary>
+        /// The star sprites of each set, by star (0 to 2), that the scripts look up by name.
+        /// </summary>
+        static void Stars(params string[] sets)
+        {
+            foreach (string set in sets)
+            {
+                for (int star = 0; star < 3; star++) Ui.SpriteId(set + "/" + star);
+            }
+        }
+
+        /// <summary>
         /// One row: a striped background, the star and the name, time and date.
         /// </summary>
         static void Entry(GameObject go)
@@ -193,6 +201,7 @@ namespace Player
             Ui.SpriteId("UI_LeaderboardOdd");
             entry.GfxStar = Ui.Obj("Star", go.transform, -125f, 0f);
             Ui.Sprite<tk2dSprite>(entry.GfxStar, "Skillstars/0");
+            Stars("Skillstars", "SkillstarsExpert");
             entry.GfxName = Ui.Text("Name", go.transform, -40f, 6f).gameObject;
             entry.GfxTime = Ui.Text("Time", go.transform, 100f, 6f).gameObject;
             entry.GfxDate = Ui.Text("Date", go.transform, -40f, -10f).gameObject;

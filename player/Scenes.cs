@@ -26,6 +26,14 @@ namespace Player
         }
 
         /// <summary>
+        /// Whether the build has the scene: every level scene has its level data in Resources.
+        /// </summary>
+        public static bool Has(string name)
+        {
+            return !name.StartsWith("level2") || Resources.Load(name + "-main.tilemap", typeof(TextAsset)) != null;
+        }
+
+        /// <summary>
         /// A scene whose screen comes with a later part of the game: only its camera.
         /// </summary>
         static void Empty(string name)

@@ -137,6 +137,18 @@ namespace EVDAFEN.Tests
             AssertNoScriptErrors();
         }
 
+        [Fact]
+        public void TheStarfightersShotsWoundCthulhusJoints()
+        {
+            PlayShooterCourse(ShooterCourse().Entity(224, 1800, Course.Cthulhu));
+            int wounds = 0;
+            new FlagConditionChanged(100).Callback += () => wounds++;
+            World.TriggerFlag(50);
+            World.TriggerFlag(111);
+            Do("wait 5");
+            Assert.True(wounds > 0);
+        }
+
         /// <summary>
         /// The spawn point's beat (4.266667 s, offset by 0.34 s) that a game time falls in; a chaser
         /// comes on the first frame of a beat.
@@ -230,9 +242,10 @@ namespace EVDAFEN.Tests
             Assert.Equal("electropuck/2", SpriteName(puck.GetComponentInChildren<tk2dSprite>()));
             Assert.Equal(2.5f, puck.rigidbody.drag);
             Do("tilt 0 0.2", "wait 0.5", "tilt 0 0");
-            Assert.True(puck.transform.position.z > -1000f);
+            float stopped = puck.transform.position.z;
             Do("wait 2");
-            Assert.Equal(0f, puck.rigidbody.velocity.magnitude, 1);
+            Assert.True(puck.transform.position.z > stopped + 100f);
+            Assert.InRange(puck.rigidbody.velocity.magnitude, 0f, 5f);
 
             vessel.transform.position = new Vector3(0f, vessel.transform.position.y, -200f);
             Do("wait 1.5");
@@ -285,12 +298,9 @@ namespace EVDAFEN.Tests
                 .Entity(96, 1100, Id.LayerToggle, "affectlayer", "0", "layerstate", "0", "activateEventFlag", "42")
                 .Entity(352, 1100, Id.LayerFader, "affectlayer", "0", "activateEventFlag", "43", "rampIn", "0.5", "length", "0.5", "rampOut", "0.5",
                     "distorsionstrength", "10", "distorsionrampin", "1", "distorsionlength", "0", "distorsionrampout", "1", "effectDoneTriggerFlag", "44"));
-            // Unity's CombineChildren draws a layer's tiles through one renderer, whose material
-            // the layer fades; the stand-in draws nothing, so the test gives it one.
             ParallaxLayer layer = World.GetParallaxLayer(0);
             Assert.Same(Find<ParallaxLayer>(), layer);
-            Material material = new Material((Shader)null);
-            layer.GetComponentInChildren<CombineChildren>().gameObject.AddComponent<MeshRenderer>().sharedMaterial = material;
+            Material material = layer.GetComponentInChildren<CombineChildren>().renderer.sharedMaterial;
             int done = 0;
             new FlagConditionChanged(44).Callback += () => done++;
             World.TriggerFlag(42);

@@ -166,7 +166,7 @@ namespace EVDAFEN.Tests
             PlayCourse(Course20().Entity(224, 1000, Course.Puck).Entity(224, 700, Course.PuckSlot, "flag", "9"));
             int triggered = 0;
             new FlagConditionChanged(9).Callback += () => triggered++;
-            Do("tilt 0 0.1", "wait 3");
+            Do("tilt 0 0.1", "wait 0.4", "tilt 0 0", "wait 3");
             Assert.Equal(1, triggered);
             Assert.Null(Find("PuckEntity"));
         }

@@ -1,7 +1,8 @@
 // Engine stand-in: plain physics. Rigidbodies integrate their velocity; colliders are boxes,
 // spheres, or bounds (capsule, mesh). Overlapping colliders send OnTriggerEnter/Stay/Exit, or for
 // solid pairs OnCollisionEnter/Stay/Exit (seeing the bodies' velocities of the impact), after which
-// a moving body is pushed out; rays test bounds.
+// a moving body is pushed out (two dynamic bodies also share an impulse by their masses); rays
+// test bounds.
 using System;
 using System.Collections.Generic;
 
@@ -429,16 +430,28 @@ namespace UnityEngine
             Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
             bool ma = ra != null && !ra.isKinematic, mb = rb != null && !rb.isKinematic;
             if (!ma && !mb) return;
-            float share = ma && mb ? 0.5f : 1f;
+            if (ma && mb)
+            {
+                // Two dynamic bodies: pushed apart and given one impulse, each by its mass.
+                float inverseA = 1f / ra.mass, inverseB = 1f / rb.mass, shareA = inverseA / (inverseA + inverseB);
+                ra.transform.position += normal * (depth * shareA);
+                rb.transform.position -= normal * (depth * (1f - shareA));
+                float closing = Vector3.Dot(ra.velocity - rb.velocity, normal);
+                if (closing >= 0f) return;
+                float impulse = -closing / (inverseA + inverseB);
+                ra.velocity += normal * (impulse * inverseA);
+                rb.velocity -= normal * (impulse * inverseB);
+                return;
+            }
             if (ma)
             {
-                ra.transform.position += normal * (depth * share);
+                ra.transform.position += normal * depth;
                 float into = Vector3.Dot(ra.velocity, normal);
                 if (into < 0f) ra.velocity -= normal * into;
             }
             if (mb)
             {
-                rb.transform.position -= normal * (depth * share);
+                rb.transform.position -= normal * depth;
                 float into = Vector3.Dot(rb.velocity, -normal);
                 if (into < 0f) rb.velocity += normal * into;
             }
