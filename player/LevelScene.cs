@@ -227,6 +227,7 @@ namespace Player
                 Ui.SpriteId("puck/1");
             }));
             add(Prefab<HUDMessageEntity>("HUDMessageEntity", null));
+            add(Prefab<VesselBulletActivatorEntity>("VesselBulletActivatorEntity", p => Ui.Trigger<BoxCollider>(p.gameObject).size = new Vector3(64f, 64f, 256f)));
             EnemyAssets.Add(add);
             ModeAssets.Add(add);
             assets.Assets = list.ToArray();

@@ -32,6 +32,8 @@ namespace Player
             }));
             add(WeaponsPickup());
             add(ShooterBoss());
+            add(LevelScene.Prefab<ShooterCameraStopperEntity>("ShooterCameraStopperEntity", null));
+            add(LevelScene.Prefab<ShooterEnemyWaveEntity>("ShooterEnemyWaveEntity", null));
             add(LevelScene.Prefab<MagnetVesselSlotEntity>("MagnetVesselSlotEntity", s =>
             {
                 Ui.Trigger<SphereCollider>(s.gameObject).radius = 32f;
@@ -86,6 +88,13 @@ namespace Player
                 Ui.SpriteChild("Sprite", b.transform, "starfighter_bullet");
             }), 14);
             add(WeaponsPickup(), 2);
+            // The shots the waves' enemies fire at the ship: a trigger on a kinematic body.
+            add(LevelScene.Prefab<ShooterEnemyBulletEntity>("ShooterEnemyBulletEntity", b =>
+            {
+                Ui.Body(b.gameObject, true);
+                Ui.Trigger<SphereCollider>(b.gameObject).radius = 4f;
+                Ui.SpriteChild("Sprite", b.transform, "shooter_enemy_bullet");
+            }), 10);
         }
 
         /// <summary>

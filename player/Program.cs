@@ -222,14 +222,15 @@ namespace Player
         static bool Visible(GameObject go)
         {
             Camera cam = CameraFor(go.transform);
-            if (cam == null) return true;
+            if (cam == null) return false;
             Vector3 v = cam.WorldToViewportPoint(go.transform.position);
             return v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
         }
 
         /// <summary>
         /// The camera that shows this object: one on it or above it, or beside it under a common
-        /// parent (the HUD's camera), else the main camera (the level's, for the course).
+        /// parent (the HUD's camera), else the main camera (the level's, for the course); none
+        /// while that is off.
         /// </summary>
         static Camera CameraFor(Transform t)
         {

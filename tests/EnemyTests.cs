@@ -223,6 +223,22 @@ namespace EVDAFEN.Tests
         }
 
         [Fact]
+        public void HomingTurretBulletsStrikeARedGeneratorAndLeaveABlueOneUnhurt()
+        {
+            int died = 0;
+            new FlagConditionChanged(31).Callback += () => died++;
+            foreach (string colour in new[] { "red", "blue" })
+            {
+                PlayCourse(Course(20, 1120)
+                    .Entity(224, 500, EVDAFEN.Tests.Course.HomingTurret, "activationRadius", "700", "maxAliveBullets", "1", "bulletspeed", "5")
+                    .Entity(224, 800, EVDAFEN.Tests.Course.Generator, "color", colour, "dieFlag", "31"));
+                Do("wait 6");
+            }
+            Assert.Equal(1, died);
+            Assert.Equal(3, Find<Generator>().Health);
+        }
+
+        [Fact]
         public void AGeneratorTakesThreeHitsShowingTheDamageAndStaysWhenDead()
         {
             PlayCourse(Course(20, 1120).Entity(224, 800, EVDAFEN.Tests.Course.Generator, "color", "red"));

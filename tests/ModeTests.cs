@@ -18,8 +18,8 @@ namespace EVDAFEN.Tests
         static class Id
         {
             public const byte IntroShuttle = 14, OutroShuttle = 15, MovingObstacle = 17, MovingObstacleVertical = 19, MatrixChaserSpawn = 21,
-                LayerFader = 32, MusicPlayer = 36, MagnetSlot = 37, Animated = 43, LayerToggle = 46, AnimatedCamera = 47,
-                StarfighterShieldPickup = 56, StarfighterWeaponsPickup = 57, StarfighterRespawn = 58, ShooterBoss = 60, Darkness = 62,
+                LayerFader = 32, MusicPlayer = 36, MagnetSlot = 37, Animated = 43, LayerToggle = 46, AnimatedCamera = 47, ShooterEnemyWave = 54,
+                StarfighterShieldPickup = 56, StarfighterWeaponsPickup = 57, StarfighterRespawn = 58, ShooterBoss = 60, ShooterCameraStopper = 61, Darkness = 62,
                 Flare = 64, Treadmill = 67, Light = 68, LightCone = 69, FlipFloor = 71, DisableAlwaysAlive = 73, ElectroPuck = 77;
         }
 
@@ -134,6 +134,58 @@ namespace EVDAFEN.Tests
             Assert.Equal(boss.transform.position, ship.transform.position);
             Do("wait 1.6");
             Assert.Equal("Credits", Scene);
+            AssertNoScriptErrors();
+        }
+
+        [Fact]
+        public void AStopperHaltsTheStarfighterCameraSoTheBossIsBeatenThereAndFlag97EndsTheMode()
+        {
+            PlayShooterCourse(ShooterCourse().Entity(224, 1700, Id.ShooterBoss, "maxHealth", "8", "dieFlag", "60")
+                .Entity(224, 1600, Id.ShooterCameraStopper).Scripts("[97 1]\nwait 1\nflag 95\n"));
+            World.TriggerFlag(50);
+            StarfighterCamera camera = (StarfighterCamera)World.CameraManager.FindHighestPriorityCamera();
+            ShooterBoss boss = Find<ShooterBoss>();
+            Do("wait 5");
+            Assert.Equal(0f, camera.Speed);
+            float window = World.cameraFollow.windowPosZ;
+            Assert.InRange(window, -1600f - 240f, -1600f - 240f + 4f);
+            Do("wait 7");
+            Assert.True(boss.IsDead);
+            Assert.Equal(window, World.cameraFollow.windowPosZ);
+            Do("tilt 0 0.3", "wait 6");
+            Assert.Equal("Credits", Scene);
+            AssertNoScriptErrors();
+        }
+
+        [Fact]
+        public void WavesOfSpinnersAndRedTurnersComeInOneAfterAnotherFireAreShotDownAndCostTheShieldAndALife()
+        {
+            PlayShooterCourse(ShooterCourse()
+                .Entity(224, 1900, Id.ShooterEnemyWave, "type", "1", "count", "3", "angle", "-90", "reloadTime", "0.4")
+                .Entity(64, 1100, Id.ShooterEnemyWave, "count", "3", "angle", "-90", "turnSpeed", "1", "red", "1", "reloadTime", "0.5"));
+            World.TriggerFlag(50);
+            StarfighterVesselEntity ship = (StarfighterVesselEntity)World.vessel;
+            Do("wait 2");
+            SpinnerEnemyEntity[] spinners = Object.FindObjectsOfType<SpinnerEnemyEntity>().Where(e => !e.IsPooled).ToArray();
+            float[] z = spinners.Select(e => e.transform.position.z).OrderBy(v => v).ToArray();
+            Assert.Equal(3, z.Length);
+            Assert.True(z[1] - z[0] > 30f && z[2] - z[1] > 30f);
+            Assert.Contains(Object.FindObjectsOfType<ShooterEnemyBulletEntity>(), b => !b.IsPooled);
+            Do("wait 0.5");
+            Assert.Contains(spinners, e => e.IsPooled && e.IsDead);
+            Assert.True(ship.shieldSprite.renderer.enabled);
+            Do("wait 1");
+            Assert.All(spinners, e => Assert.True(e.IsPooled && e.IsDead));
+            Assert.False(ship.shieldSprite.renderer.enabled);
+            Assert.Equal(3, Vessel.Lives);
+
+            Do("wait 6");
+            TurnerEnemyEntity[] turners = Object.FindObjectsOfType<TurnerEnemyEntity>().Where(e => !e.IsPooled).ToArray();
+            Assert.Equal(3, turners.Length);
+            Assert.All(turners, e => Assert.StartsWith("Entity_enemy_shooter_one_red/", SpriteName(e.GetComponentInChildren<tk2dSprite>())));
+            Do("wait 1");
+            Assert.Equal(2, Vessel.Lives);
+            Assert.All(turners, e => Assert.True(e.IsPooled));
             AssertNoScriptErrors();
         }
 

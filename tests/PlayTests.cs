@@ -161,6 +161,22 @@ namespace EVDAFEN.Tests
         }
 
         [Fact]
+        public void BulletActivatorsGiveTheVesselItsColouredBulletAndTakeItAway()
+        {
+            const byte activator = 42;
+            StandardVessel vessel = PlayCourse(Course20().Entity(224, 1000, activator, "color", "red")
+                .Entity(224, 850, activator, "color", "blue", "hasLightEntity", "1").Entity(224, 700, activator));
+            Do("tilt 0 0.1", "wait 0.6");
+            VesselBullet bullet = vessel.GetComponentInChildren<VesselBullet>();
+            Assert.Equal(1, bullet.color);
+            Do("wait 0.6");
+            Assert.Equal(2, bullet.color);
+            Assert.Same(vessel.transform, bullet.transform.parent);
+            Do("wait 0.6");
+            Assert.Null(vessel.GetComponentInChildren<VesselBullet>());
+        }
+
+        [Fact]
         public void APuckPushedIntoItsSlotTriggersTheSlotsFlag()
         {
             PlayCourse(Course20().Entity(224, 1000, Course.Puck).Entity(224, 700, Course.PuckSlot, "flag", "9"));

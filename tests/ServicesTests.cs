@@ -34,11 +34,11 @@ namespace EVDAFEN.Tests
             SolmeLioStore.Instance.Init();
             Do("tap CONTINUE GAME");
             Assert.Contains("RemoveAds [button] \"REMOVE ADS\"", Screen);
-            Do("tap REMOVE ADS");
+            Do("tap REMOVE ADS", "tap REMOVE ADS");
             Assert.False(SolmeLioStore.HasRemovedAds());
             Assert.False(UserSettings.I.GetIsPayingUser());
-            Assert.True(Logged("Bought_iAP_Failed"));
-            Assert.Contains("RemoveAds \"REMOVE ADS\"", Screen);
+            Assert.Equal(2, FlurryAgent.events.Count(e => e.name == "Bought_iAP_Failed"));
+            Assert.Contains("RemoveAds [button] \"REMOVE ADS\"", Screen);
 
             GooglePlayBilling.SetOwned(SolmeLioStore.ProductIdRemoveAds, true);
             Do("tap MAIN MENU", "tap CONTINUE GAME", "tap REMOVE ADS");

@@ -14,7 +14,8 @@ public class Enemy : Entity
 
 	public int maxHealth;
 	/// <summary>
-	/// The ProjectileColor of the shots that hurt it (HomingTurretBullet hurts red ones only).
+	/// The ProjectileColor of the shots that hurt it (HomingTurretBullet hurts red ones only); the
+	/// "color" parameter names it ("red", "blue", "green").
 	/// </summary>
 	public int color;
 	/// <summary>
@@ -77,6 +78,18 @@ public class Enemy : Entity
 				runner.Host = this;
 			}
 		}
+	}
+
+	public override void InitParametersInEditor()
+	{
+		base.InitParametersInEditor();
+		color = Constants.GetColorInt(GetParameterString("color"));
+	}
+
+	public override void InitParametersInRuntime()
+	{
+		base.InitParametersInRuntime();
+		color = Constants.GetColorInt(GetParameterString("color"));
 	}
 
 	protected virtual void Start()

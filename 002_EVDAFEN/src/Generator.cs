@@ -33,6 +33,7 @@ public class Generator : Enemy
         Gfx.spriteId = Gfx.GetSpriteIdByName(_spriteName + "/" + (3 - Health));
         if (Health == 0)
         {
+            World.TriggerFlag(dieFlag);
             if (lightEntity != null)
                 lightEntity.SetVisible(false);
             if (PulseSprite != null)

@@ -160,12 +160,10 @@ public class LevelSelectScreen : MonoBehaviour {
 
         btnStart.GetComponentInChildren<SimpleButton>().enabled = on;
         btnBack.GetComponentInChildren<SimpleButton>().enabled = on;
+        btnRemoveAds.GetComponentInChildren<SimpleButton>().enabled = on;
         if (on) {
-            // When turning the screen back on, the remove-ads button is re-evaluated, not just
-            // re-enabled.
+            // When turning the screen back on, the remove-ads button is also re-evaluated.
             UpdateRemoveAds();
-        } else {
-            btnRemoveAds.GetComponentInChildren<SimpleButton>().enabled = on;
         }
     }
 

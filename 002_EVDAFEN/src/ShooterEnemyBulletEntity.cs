@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A shot an enemy of the Starfighter mode fires: it flies straight at its speed (units per 30 Hz
-/// frame) and leaves the world once off screen. It has no health, so bullets do not stop it; the
-/// Starfighter takes the hit and destroys it.
+/// frame) and goes back to the ObjectPool once off screen. It has no health, so bullets do not stop
+/// it; the Starfighter takes the hit and destroys it.
 /// </summary>
 public class ShooterEnemyBulletEntity : Enemy
 {
@@ -25,11 +25,20 @@ public class ShooterEnemyBulletEntity : Enemy
 
 	public override void Update()
 	{
+		if (IsPooled)
+		{
+			return;
+		}
 		base.Update();
 		transform.position += direction * (speed * Time.deltaTime * 30f);
 		if (World.cameraFollow != null && !World.EntityWithinScreen(this))
 		{
 			RemoveFromWorld();
 		}
+	}
+
+	public override void RemoveFromWorld()
+	{
+		ObjectPool.instance.PoolObject(this);
 	}
 }

@@ -5,7 +5,8 @@ using UnityEngine;
 /// it at its start heading along its angle (radians, 0 along +x and π/2 along +z); the wave's
 /// enemies come in one after another, EntryDelay frames (30 a second) apart by their index. Each
 /// descends onto the play plane (currDecent, its scale, grows from 0 to 1 over DescentFrames), then
-/// flies along its heading at speed, turning by turnSpeed, both per 30 Hz frame. PostInit gives it
+/// flies along its heading at speed, turning by turnSpeed, both per 30 Hz frame; on screen, it fires
+/// a ShooterEnemyBulletEntity at the ship every reloadTime seconds (none at 0). PostInit gives it
 /// its full health; bullets use themselves up on it, and when the Starfighter is hit (flag
 /// FLAG_STARFIGHTER_DAMAGE_ALL_ENEMIES) every enemy takes a hit. Dead, or gone from the screen it
 /// flew on, it leaves the world.
@@ -17,12 +18,14 @@ public class ShooterEnemyEntity : Enemy
 
 	public float speed = 4f;
 	public float turnSpeed;
+	public float reloadTime;
 
 	protected float angle;
 	protected float currDecent;
 	protected int index;
 	protected float frame;
 	protected bool hasRunPostInit;
+	private float reloadFrame;
 
 	private bool hasBeenOnScreen;
 	private FlagConditionChanged damageAllEnemies;
@@ -53,6 +56,8 @@ public class ShooterEnemyEntity : Enemy
 		index = pIndex;
 		frame = -pIndex * EntryDelay;
 		currDecent = 0f;
+		transform.localScale = new Vector3(0f, 1f, 0f);
+		reloadFrame = 0f;
 		hasBeenOnScreen = false;
 		isDead = false;
 		stunTimer = 0f;
@@ -99,11 +104,30 @@ public class ShooterEnemyEntity : Enemy
 		if (onScreen)
 		{
 			hasBeenOnScreen = true;
+			UpdateFire();
 		}
 		else if (hasBeenOnScreen)
 		{
 			RemoveFromWorld();
 		}
+	}
+
+	private void UpdateFire()
+	{
+		if (reloadTime <= 0f || World.vessel == null)
+		{
+			return;
+		}
+		reloadFrame += Time.deltaTime * 30f;
+		if (reloadFrame < reloadTime * 30f)
+		{
+			return;
+		}
+		reloadFrame = 0f;
+		ShooterEnemyBulletEntity shot = ObjectPool.instance.GetObjectForType<ShooterEnemyBulletEntity>();
+		shot.transform.parent = transform.parent;
+		shot.Fire(transform.position, EVDAFEN.Math.AngleFromPositions(World.vessel.transform.position, transform.position));
+		shot.PostInit();
 	}
 
 	protected override void OnBulletHit(Collider bullet)

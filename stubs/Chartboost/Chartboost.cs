@@ -1,6 +1,7 @@
 // Stand-in for the Chartboost interstitial ad service: an ad service, not rebuilt. It has no ads to
 // give unless a test's own call (or the player) makes them available; an ad is cached per
-// location when asked for, and showing one reports its close on the next frame.
+// location when asked for (a location asked for while there are none is cached once there are, as
+// the service loads it in the background), and showing one reports its close on the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,12 +9,24 @@ using UnityEngine;
 public static class Chartboost
 {
     static readonly HashSet<string> _cached = new HashSet<string>();
+    static readonly HashSet<string> _asked = new HashSet<string>();
     static readonly List<string> _closing = new List<string>();
+    static bool _adsAvailable;
 
     /// <summary>
     /// Whether the service has interstitials to hand out; false unless a test or the player sets it.
     /// </summary>
-    public static bool adsAvailable;
+    public static bool adsAvailable
+    {
+        get { return _adsAvailable; }
+        set
+        {
+            _adsAvailable = value;
+            if (!value) return;
+            _cached.UnionWith(_asked);
+            _asked.Clear();
+        }
+    }
 
     public static string appId { get; private set; }
 
@@ -24,6 +37,7 @@ public static class Chartboost
     public static void cacheInterstitial(string location)
     {
         if (adsAvailable) _cached.Add(location);
+        else _asked.Add(location);
     }
 
     public static bool hasCachedInterstitial(string location) { return _cached.Contains(location); }
