@@ -196,6 +196,7 @@ namespace Player
             add(Prefab<Checkpoint>("CheckpointEntity", p =>
             {
                 Ui.Trigger<BoxCollider>(p.gameObject).size = new Vector3(320f, 32f, 256f);
+                Ui.SpriteChild("Sprite", p.transform, "Checkpoint");
                 GameObject shield = Ui.Obj("Shield", p.transform, 0f, 40f, 0f);
                 Ui.Sprite<tk2dSprite>(shield, "Shield");
                 Ui.Trigger<SphereCollider>(shield).radius = 16f;

@@ -273,6 +273,12 @@ namespace Player
                 Vector3 at = World.vessel.transform.position;
                 b.Append(string.Format(CultureInfo.InvariantCulture, "  vessel at ({0:F0}, {1:F0}) lives {2} orbs {3} shield {4}\n", at.x, at.z, Vessel.Lives, Vessel.Orbs, World.vessel.shield));
             }
+            foreach (ParallaxLayer layer in UnityEngine.Object.FindObjectsOfType<ParallaxLayer>())
+            {
+                CombineChildren tiles = layer.GetComponentInChildren<CombineChildren>();
+                if (tiles != null && tiles.renderer != null && tiles.renderer.sharedMaterial.color.a < 1f)
+                    b.Append(string.Format(CultureInfo.InvariantCulture, "  layer {0} faded to {1:F2}\n", layer.name, tiles.renderer.sharedMaterial.color.a));
+            }
             NativeDialogs.Dialog dialog = NativeDialogs.Current;
             if (dialog != null) b.Append("  dialog: ").Append(dialog.title).Append(" [").Append(string.Join("] [", dialog.buttons)).Append("]\n");
             return b.ToString();
