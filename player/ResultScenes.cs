@@ -64,7 +64,7 @@ namespace Player
             screen.NameInput = Ui.Button("NameInput", result.transform, 0f, -75f);
             result.ClickToChange = Ui.Text("ClickToChange", result.transform, 0f, -105f).gameObject;
             screen.ResultGroup = result.gameObject;
-            Stars("Skillstars", "SkillstarsExpert", "SkillstarsLarge", "SkillstarsExpertLarge");
+            foreach (string set in new[] { "Skillstars/", "SkillstarsExpert/", "SkillstarsLarge/", "SkillstarsExpertLarge/" }) Ui.Frames(set, 3);
             screen.ContinueButton = Ui.Button("Continue", root.transform, 0f, -190f);
             screen.SfxTick = Clip("Tick");
             screen.SfxStar = Clip("Star");
@@ -180,17 +180,6 @@ namespace Player
         }
 
         /// <summary>
-        /// The star sprites of each set, by star (0 to 2), that the scripts look up by name.
-        /// </summary>
-        static void Stars(params string[] sets)
-        {
-            foreach (string set in sets)
-            {
-                for (int star = 0; star < 3; star++) Ui.SpriteId(set + "/" + star);
-            }
-        }
-
-        /// <summary>
         /// One row: a striped background, the star and the name, time and date.
         /// </summary>
         static void Entry(GameObject go)
@@ -201,7 +190,8 @@ namespace Player
             Ui.SpriteId("UI_LeaderboardOdd");
             entry.GfxStar = Ui.Obj("Star", go.transform, -125f, 0f);
             Ui.Sprite<tk2dSprite>(entry.GfxStar, "Skillstars/0");
-            Stars("Skillstars", "SkillstarsExpert");
+            Ui.Frames("Skillstars/", 3);
+            Ui.Frames("SkillstarsExpert/", 3);
             entry.GfxName = Ui.Text("Name", go.transform, -40f, 6f).gameObject;
             entry.GfxTime = Ui.Text("Time", go.transform, 100f, 6f).gameObject;
             entry.GfxDate = Ui.Text("Date", go.transform, -40f, -10f).gameObject;

@@ -103,7 +103,8 @@ namespace Player
                 Ui.Sprite<tk2dSprite>(Ui.Obj("Star" + level, stars, at + new Vector3(0f, -15f, 0f)), "Skillstars/0");
                 Ui.Obj("Collider" + level, go.transform, at).AddComponent<BoxCollider>().size = new Vector3(30f, 30f, 1f);
             }
-            foreach (string star in new[] { "Skillstars/1", "Skillstars/2", "SkillstarsExpert/0", "SkillstarsExpert/1", "SkillstarsExpert/2" }) Ui.SpriteId(star);
+            Ui.Frames("Skillstars/", 3);
+            Ui.Frames("SkillstarsExpert/", 3);
             if (pack == LevelPack.Original) Ui.Sprite<tk2dSprite>(Ui.Obj("Background20", go.transform), "Background20");
             return circle;
         }
