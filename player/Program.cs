@@ -224,7 +224,7 @@ namespace Player
             Camera cam = CameraFor(go.transform);
             if (cam == null) return false;
             Vector3 v = cam.WorldToViewportPoint(go.transform.position);
-            return v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
+            return v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f && v.z >= cam.nearClipPlane && v.z <= cam.farClipPlane;
         }
 
         /// <summary>
