@@ -46,6 +46,13 @@ namespace EVDAFEN.Tests
             Assert.True(again.GetHasShownYouAreGood());
             Assert.Equal("text", again.GetString("free"));
             Assert.True(again.GetHasAnyProgress());
+
+            Storage.temporary.Set("a", 1);
+            Storage.temporary.Set("b", 2);
+            Storage.temporary.Delete("a");
+            Assert.False(Storage.temporary.Has("a"));
+            Storage.temporary.Delete();
+            Assert.Equal(0, Storage.temporary.GetInt("b"));
         }
 
         [Fact]
@@ -70,7 +77,7 @@ namespace EVDAFEN.Tests
             Environment.SetEnvironmentVariable("UNITY_RESOURCES", Folder);
             try
             {
-                File.WriteAllText(Path.Combine(Folder, "en.txt"), "\"Level\" = \"LEVEL %d\"\r\n\"Hi\" = \"Hello\\nthere\"\n");
+                File.WriteAllText(Path.Combine(Folder, "en.txt"), "\"Level\" = \"LEVEL %d\"\r\n\"Hi\" = \"Hello\\nthere\"\n\"Sum\" = \"1+1=2\"\n");
                 File.WriteAllText(Path.Combine(Folder, "de.txt"), "\"Level\" = \"STUFE %d\"\n");
                 Language.SetLanguage(SystemLanguage.German);
                 Assert.Equal("STUFE 3", Language.Get("Level", 3));
@@ -79,6 +86,7 @@ namespace EVDAFEN.Tests
                 Language.SetLanguage(SystemLanguage.Japanese);
                 Assert.Equal("en", Language.LanguageID);
                 Assert.Equal("Hello\nthere", Language.Get("Hi"));
+                Assert.Equal("1+1=2", Language.Get("Sum"));
             }
             finally
             {
@@ -175,6 +183,7 @@ namespace EVDAFEN.Tests
             Assert.Equal("f7bc83f430538424b13298e6aa6fb143ef4d59a14946175997479dbc2d1a3cd8", "The quick brown fox jumps over the lazy dog".HMACSHA256("key"));
             Assert.Equal("aaaa bbbb \ncccc", "aaaa bbbb cccc".WordWrap(10));
             Assert.True("abc1".IsValidCSharpIdentifier());
+            Assert.True("_my_field".IsValidCSharpIdentifier());
             Assert.False("1abc".IsValidCSharpIdentifier());
             Assert.Equal("0aff", new byte[] { 10, 255 }.ToHexString());
         }

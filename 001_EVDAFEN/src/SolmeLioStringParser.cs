@@ -18,10 +18,9 @@ public class SolmeLioStringParser
         {
             if (line.StartsWith("\""))
             {
-                // Every '=' splits, so a value containing '=' keeps only the part before it.
-                // Taking the text between the first two quotes also drops a trailing '\r'. A side
+                // Only the first '=' splits, so a value may contain '='. Taking the text between the first two quotes also drops a trailing '\r'. A side
                 // without a quote throws IndexOutOfRangeException.
-                string[] keyValPair = line.Split(new char[] {'='});
+                string[] keyValPair = line.Split(new char[] {'='}, 2);
                 if (keyValPair.Length > 1)
                 {
                     string key = keyValPair[0];
@@ -29,8 +28,8 @@ public class SolmeLioStringParser
                     string value = keyValPair[1];
                     value = value.Split('\"')[1];
 
-                    // Hashtable.Add throws ArgumentException on a duplicate key.
-                    ret.Add(key, value);
+                    // A key given twice keeps its last value.
+                    ret[key] = value;
                 }
             }
         }

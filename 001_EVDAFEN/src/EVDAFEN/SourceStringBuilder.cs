@@ -15,11 +15,12 @@ namespace EVDAFEN
 		int _pendingIndents = 0;
 		
 		/// <summary>
-		/// Raising the level lifts the pending indent, so the current empty line also gets deeper.
+		/// Raising the level lifts the pending indent, so the current empty line also gets deeper;
+		/// a line already begun (pending -1) keeps its indent.
 		/// </summary>
 		public SourceStringBuilder Indent() {
 			++_indentLevel;
-			if (_pendingIndents < _indentLevel)
+			if (_pendingIndents >= 0 && _pendingIndents < _indentLevel)
 				_pendingIndents = _indentLevel;			
 			return this;
 		}

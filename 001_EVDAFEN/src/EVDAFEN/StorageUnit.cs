@@ -107,16 +107,18 @@ namespace EVDAFEN {
 		}
 
 		public void Delete() {
-			if (!_persistent) return;
-			foreach (KeyValuePair<string, string> kp in _variables) {
-				PlayerPrefs.DeleteKey(GetSaveKey(kp.Key));
+			if (_persistent) {
+				foreach (KeyValuePair<string, string> kp in _variables) {
+					PlayerPrefs.DeleteKey(GetSaveKey(kp.Key));
+				}
 			}
 			_variables = new Dictionary<string, string>();
 		}
 
 		public void Delete(string pID) {
-			if (!Has(pID) || !_persistent) return;
-			PlayerPrefs.DeleteKey(GetSaveKey(pID));
+			if (!Has(pID)) return;
+			if (_persistent)
+				PlayerPrefs.DeleteKey(GetSaveKey(pID));
 			_variables.Remove(pID);
 		}
 

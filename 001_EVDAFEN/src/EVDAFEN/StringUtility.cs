@@ -58,7 +58,7 @@ namespace EVDAFEN
 
         public static bool IsValidCSharpIdentifier(this string pString)
         {
-            if (string.IsNullOrEmpty(pString) || char.IsDigit(pString[0]) || !pString.IsAlphanumeric())
+            if (string.IsNullOrEmpty(pString) || char.IsDigit(pString[0]) || !pString.Replace("_", "").IsAlphanumeric())
                 return false;
             return true;
         }
