@@ -220,6 +220,12 @@ namespace EVDAFEN.Tests
             vessel.transform.position = new Vector3(96f, vessel.transform.position.y, -950f);
             RunUntil(() => vessel.shield < 60);
             AssertNoScriptErrors();
+
+            HomingTurretBullet shot = null;
+            RunUntil(() => (shot = Object.FindObjectsOfType<HomingTurretBullet>().FirstOrDefault(b => !b.Dead && b.rigidbody.velocity.sqrMagnitude > 1f)) != null);
+            Vector3 travel = Vector3.Scale(shot.rigidbody.velocity, new Vector3(1f, 0f, 1f));
+            Engine.Frame(1f / 30f);
+            Assert.InRange(Vector3.Angle(shot.transform.up, travel), 0f, 1f);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+#define ENABLE_PROFILER
 extern alias Framework;
 
 using System;
@@ -277,6 +278,55 @@ namespace EVDAFEN.Tests
                 Console.SetOut(previous);
             }
             Assert.Equal("(INFO) hp 5", output.ToString().Trim());
+        }
+
+        [Fact]
+        public void WordWrapCutsLongWordsEvenAtWidthOne()
+        {
+            Assert.Equal("abcd\nefgh", WordWrap.Wrap("abcdefgh", 5));
+            string wrapped = null;
+            Assert.True(System.Threading.Tasks.Task.Run(() => wrapped = WordWrap.Wrap("ab", 1)).Wait(5000));
+            Assert.Equal("a\nb", wrapped);
+        }
+
+        [Fact]
+        public void TimelineNodesGetTheirProgress()
+        {
+            float progress = -1;
+            Timeline timeline = new Timeline();
+            timeline.AddEndMethod(2, 4, t => progress = t);
+            timeline.Update(3);
+            Assert.Equal(0.5f, progress);
+        }
+
+        [Fact]
+        public void OnceRunsItsCallbackOnTheFirstSignalOnly()
+        {
+            Action signal = null;
+            int calls = 0;
+            ListExtension.Once(ref signal, () => calls++);
+            signal();
+            signal();
+            Assert.Equal(1, calls);
+        }
+
+        [Fact]
+        public void StopWatchStopsItsSectionsSoLaterOnesNestRight()
+        {
+            StopWatch watch = new StopWatch();
+            watch.Reset();
+            watch.Start("outer");
+            watch.Start("inner");
+            watch.Stop();
+            watch.Start("next");
+            watch.Stop("next");
+            watch.Stop("outer");
+            watch.Start("later");
+            watch.Stop("later");
+            string report = watch.GetReport();
+            Assert.Contains("\n inner ", report);
+            Assert.Contains("\n next ", report);
+            Assert.Contains("\nlater ", report);
         }
     }
 }

@@ -16,6 +16,12 @@ namespace EVDAFEN.Tests
             Assert.Contains("Selected3 <Select03>", Screen);
             Do("tap Collider9");
             Assert.Contains("LevelName \"03 CONTACT\"", Screen);
+            // A circle disabled and enabled again still selects.
+            GameObject circle = GameObject.Find("LevelCircle");
+            circle.SetActive(false);
+            circle.SetActive(true);
+            Do("tap Collider2");
+            Assert.Contains("LevelName \"02 THE FACTORY\"", Screen);
         }
 
         [Fact]

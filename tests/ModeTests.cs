@@ -61,7 +61,7 @@ namespace EVDAFEN.Tests
         [Fact]
         public void TheStarfighterSpawnsOnItsFlagScrollsSteersFiresAndTakesPickups()
         {
-            PlayShooterCourse(ShooterCourse()
+            PlayShooterCourse(ShooterCourse().Tile(3, 33, Course.Abyss)
                 .Entity(224, 1950, Id.StarfighterWeaponsPickup)
                 .Entity(224, 1500, Id.ShooterBoss)
                 .Entity(224, 1350, Id.StarfighterShieldPickup));
@@ -183,6 +183,9 @@ namespace EVDAFEN.Tests
             TurnerEnemyEntity[] turners = Object.FindObjectsOfType<TurnerEnemyEntity>().Where(e => !e.IsPooled).ToArray();
             Assert.Equal(3, turners.Length);
             Assert.All(turners, e => Assert.StartsWith("Entity_enemy_shooter_one_red/", SpriteName(e.GetComponentInChildren<tk2dSprite>())));
+            FieldInfo heading = typeof(ShooterEnemyEntity).GetField("angle", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.All(turners, e => Assert.Equal("Entity_enemy_shooter_one_red/" + (int)(Mathf.Repeat((float)heading.GetValue(e), Mathf.PI * 2) * 16 / (Mathf.PI * 2)),
+                SpriteName(e.GetComponentInChildren<tk2dSprite>())));
             Do("wait 1");
             Assert.Equal(2, Vessel.Lives);
             Assert.All(turners, e => Assert.True(e.IsPooled));
@@ -330,6 +333,9 @@ namespace EVDAFEN.Tests
             StandardVessel vessel = PlayCourse(Course20().Entity(224, 1120, Id.IntroShuttle).Entity(224, 700, Id.OutroShuttle));
             IntroShuttle intro = Find<IntroShuttle>();
             OutroShuttle outro = Find<OutroShuttle>();
+            // Turned off and on again, as freezing does.
+            outro.enabled = false;
+            outro.enabled = true;
             Assert.True(intro.animation.IsPlaying("animation"));
             Do("tilt 0 0.3", "wait 1", "tilt 0 0");
             RunUntil(() => vessel.transform.parent == outro.transform);
@@ -377,7 +383,7 @@ namespace EVDAFEN.Tests
         /// earlier tests' scenes, which Engine.Reset took away without telling it, and keeps their
         /// mute choices.
         /// </summary>
-        static void FreshAudio()
+        internal static void FreshAudio()
         {
             BindingFlags statics = BindingFlags.Static | BindingFlags.NonPublic;
             typeof(Audio).GetField("_activeAudioUnits", statics).SetValue(null, new List<AudioUnit>());
@@ -390,9 +396,11 @@ namespace EVDAFEN.Tests
         public void MusicPlayersAndHudMessagesAnswerTheirFlags()
         {
             FreshAudio();
+            Audio.IsSoundEffectsMuted = true;   // music still plays
             PlayCourse(Course20()
                 .Entity(96, 1100, Id.MusicPlayer, "musicName", "boss", "activateEventFlag", "45")
                 .Entity(352, 1100, Id.MusicPlayer, "activateEventFlag", "46")
+                .Entity(224, 1100, Id.MusicPlayer, "musicName", "boss", "activateEventFlag", "51")
                 .Entity(96, 1000, Course.HudMessage, "listenFlag", "47", "Message", "0")
                 .Entity(160, 1000, Course.HudMessage, "listenFlag", "48", "Message", "1")
                 .Entity(288, 1000, Course.HudMessage, "listenFlag", "49", "Message", "2")
@@ -404,9 +412,14 @@ namespace EVDAFEN.Tests
             Do("wait 1.1");
             Assert.True(Audio.IsSameSoundPlaying("_music_", boss));
             Assert.Equal(0.6f, Audio.GetAudioUnit("_music_").AudioSource.volume, 2);
+            Audio.IsSoundEffectsMuted = false;
             World.TriggerFlag(46);
             Do("wait 2");
             Assert.Equal(0f, Audio.GetAudioUnit("_music_").AudioSource.volume);
+            // The stopped track, asked for again, fades back in.
+            World.TriggerFlag(51);
+            Do("wait 1.1");
+            Assert.Equal(0.6f, Audio.GetAudioUnit("_music_").AudioSource.volume, 2);
 
             string[] messages = { "EXCELLENT!", "PERFECT!", "SUPERB!", "OUTSTANDING!" };
             for (int i = 0; i < 4; i++)

@@ -122,8 +122,32 @@ namespace EVDAFEN.Tests
             Assert.True(vessel.canMove);
             Assert.Equal(-1000f, vessel.transform.position.z, 0);
             Assert.Equal(0.8f, World.Difficulty);
+
+            Transform platform = new GameObject("Platform").transform;
+            vessel.SetPlatform(platform);
+            vessel.TriggerSpike();
+            Do("wait 4");
+            vessel.RemovePlatform(platform);
+            Assert.Equal(0, vessel.IsOnMovingPlatform);
         }
     
+        [Fact]
+        public void AnObjectTimedBackToThePoolGetsItsWholeTimeEachTimeItIsReused()
+        {
+            PlayCourse(Course20());
+            Entity timed = new GameObject("Timed").AddComponent<Entity>();
+            timed.gameObject.AddComponent<PoolObjectAfterSeconds>();
+            ObjectPool.instance._pools[typeof(Entity)] = new Pool<Entity>(() => timed);
+            Do("wait 1.1");
+            Assert.True(timed.IsPooled);
+            Do("wait 2");
+            Assert.Same(timed, ObjectPool.instance.GetObjectForType<Entity>());
+            Do("wait 0.5");
+            Assert.False(timed.IsPooled);
+            Do("wait 0.6");
+            Assert.True(timed.IsPooled);
+        }
+
         [Fact]
         public void FlagsCountRunTheirScriptOnceAndOpenDoorsAtTheirThreshold()
         {
@@ -208,6 +232,15 @@ namespace EVDAFEN.Tests
             Do("tilt 0.3 0", "fingers 2");
             Assert.Contains("\"CALIBRATED!\"", Screen);
             Assert.Equal(Quaternion.LookRotation(Input.acceleration.normalized, Vector3.up), UserSettings.I.centerCalibration);
+
+            // A second restore two seconds after one keeps its notice for its own three seconds.
+            vessel.shield = 30;
+            vessel.TriggerGiveShield();
+            Do("wait 2");
+            vessel.shield = 30;
+            vessel.TriggerGiveShield();
+            Do("wait 1.5");
+            Assert.Contains("\"SHIELD RESTORED\"", Screen);
         }
 
         [Fact]
@@ -228,6 +261,18 @@ namespace EVDAFEN.Tests
             Do("tap VibrationRight", "tap GO BACK");
             Assert.False(UserSettings.I.GetVibration());
             Assert.Contains("\"GAME PAUSED\"", Screen);
+
+            // Paused music goes on when the game resumes; a stop after a quick resume ends it.
+            ModeTests.FreshAudio();
+            AudioClip song = new AudioClip { name = "song", length = 60f };
+            Do("tap RESUME GAME");
+            Audio.PlayMusic(song, 0.6f);
+            Do("key Escape", "wait 1", "tap RESUME GAME");
+            Assert.True(Audio.IsSameSoundPlaying("_music_", song) && Audio.GetAudioUnit("_music_").AudioSource.isPlaying);
+            Do("key Escape", "tap RESUME GAME");
+            Audio.StopMusic(0.5f);
+            Do("wait 1");
+            Assert.Null(Audio.GetAudioUnit("_music_"));
         }
 
         [Fact]
@@ -244,6 +289,20 @@ namespace EVDAFEN.Tests
             Assert.Contains("\"EXIT TO MAIN MENU?\"", Screen);
             Do("tap YES");
             Assert.Equal("MainMenu", Scene);
+
+            // A restart chosen while the level still fades in.
+            LoadLevelScreen.LevelToLoad = 1;
+            Application.LoadLevel("LoadLevel");
+            RunUntil(() => Scene == "level2-1" && World.IsRunning && Time.timeScale == 1f);
+            played = World._world;
+            Do("wait 0.5");
+            Input.PressKey(KeyCode.Escape);
+            RunUntil(() => Screen.Contains("Restart [button]"));
+            global::Player.Program.Tap("Restart");
+            RunUntil(() => Screen.Contains("Yes [button]"));
+            global::Player.Program.Tap("Yes");
+            Do("wait 5");
+            Assert.NotEqual(played, World._world);
         }
 
         [Fact]

@@ -151,6 +151,7 @@ namespace EVDAFEN.Tests
             AddEntry("ACE", 61.5f, false, 2);
             AddEntry("EVE", 70f, true, 2);
             Do("tap LEADERBOARDS");
+            float largeY = GameObject.Find("LeaderboardViewport").camera.rect.y;
             Assert.Contains("Value \"LEVEL 1\"", Screen);
             Assert.Equal(4, Rows);
             Assert.DoesNotContain("Name \"", Screen);
@@ -167,6 +168,17 @@ namespace EVDAFEN.Tests
             Assert.Equal("MainMenu", Scene);
             Do("tap LEADERBOARDS", "key Escape");
             Assert.Equal("MainMenu", Scene);
+            // Unity fixes no Start order: the view may start before the screen.
+            Engine.ExecutionOrder[typeof(LeaderboardView)] = -1;
+            try
+            {
+                Do("tap LEADERBOARDS");
+                Assert.Equal(largeY, GameObject.Find("LeaderboardViewport").camera.rect.y);
+            }
+            finally
+            {
+                Engine.ExecutionOrder.Remove(typeof(LeaderboardView));
+            }
             AssertNoScriptErrors();
         }
 

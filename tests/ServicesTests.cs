@@ -107,6 +107,12 @@ namespace EVDAFEN.Tests
             Assert.Equal(3, Vessel.Lives);
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal("level2-1", Scene);
+            // A second game over in the level offers the video and the menu again.
+            Vessel._lives = 1;
+            vessel.TriggerSpike();
+            Do("wait 1");
+            Assert.Contains("GetLives [button] \"GET 3 LIVES!\"", Screen);
+            Assert.Contains("GameOverMainMenu [button] \"MAIN MENU\"", Screen);
         }
 
         [Fact]
@@ -183,16 +189,16 @@ namespace EVDAFEN.Tests
                     live.Preload(() => loaded = true);
                     RunUntil(() => server.Callers.Count > calls);
                     RunRealTime(0.3);
-                    Assert.False(loaded);
+                    RunUntil(() => loaded);
                     Assert.Null(live.ABCohort);
                 }
             }
             BuildSettings.Current.ServerSettingsURL = "http://127.0.0.1:1/";
             LiveSettingsManager offline = FreshLiveSettings();
+            Storage.persistent.Set("liveSettings", "{not json");
             bool called = false;
             offline.Preload(() => called = true);
-            RunRealTime(0.5);
-            Assert.False(called);
+            RunUntil(() => called);
         }
 
         [Fact]
@@ -235,6 +241,11 @@ namespace EVDAFEN.Tests
                 SolmeLioFacebook.PostLevelComplete(2, 3, 42f, false, StarValue.Gold, null);
                 Assert.False(SolmeLioFacebook.IsLoggedIn);
                 Assert.Empty(Facebook.instance.requests);
+
+                // Read permissions granted alone; a later post asks for the publish ones.
+                FacebookAndroid.TestLogIn("email");
+                SolmeLioFacebook.PostLevelComplete(2, 3, 42f, false, StarValue.Gold, null);
+                Assert.False(SolmeLioFacebook.IsLoggedIn);
 
                 FacebookAndroid.TestLogIn();
                 SolmeLioFacebook.PostLevelComplete(2, 3, 42f, false, StarValue.Gold, null);

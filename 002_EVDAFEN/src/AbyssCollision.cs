@@ -87,6 +87,10 @@ public class AbyssCollision : MonoBehaviour, IFreezable
 				return;
 			}
 		}
+		else
+		{
+			return;
+		}
 
 
 		// Probes start 256 above the vessel and cast down 256 on layer 0: the centre, then ±15 in

@@ -16,6 +16,7 @@ public class AudioUnit : MonoBehaviour {
     private float _volume = 1;
 
     private bool _pause = false;
+    private bool _isPaused = false;
     private bool _stop = false;
     private float _fadeOutCompleteTime;
     private float _fadeOutDuration;
@@ -43,11 +44,12 @@ public class AudioUnit : MonoBehaviour {
     public void Play()
     {
         _isRemoved = false;
+        _isPaused = false;
     }
 
     /// <summary>
-    /// Fades out like Stop, but the source is paused at the end instead of the unit being removed.
-    /// _pausedAt is where Resume restarts.
+    /// Fades out like Stop, but the source is paused at the end instead of the unit being removed,
+    /// and it stays until Resume. _pausedAt is where Resume restarts.
     /// </summary>
     public void Pause(float pFadeTime = 0)
     {
@@ -62,6 +64,8 @@ public class AudioUnit : MonoBehaviour {
     public void Resume(float pFadeTime = 0, float pVolume = -1)
     {
         _stop = false;
+        _pause = false;
+        _isPaused = false;
 
         if (pVolume != -1)
         {
@@ -116,6 +120,7 @@ public class AudioUnit : MonoBehaviour {
                 if (_pause)
                 {
                     _pause = false;
+                    _isPaused = true;
                     AudioSource.Pause();
                 }
                 else
@@ -157,11 +162,11 @@ public class AudioUnit : MonoBehaviour {
             }
         }
 
-        // Checked every frame: a unit with no clip, or a non-looping clip that has ended, returns
-        // itself to the pool.
+        // Checked every frame: a unit with no clip, or a non-looping clip that has ended and is not
+        // paused, returns itself to the pool.
         if (AudioSource == null || AudioSource.clip == null) {
             Remove();
-        } else if (AudioSource.time >= AudioSource.clip.length || !AudioSource.isPlaying) {
+        } else if (!_isPaused && (AudioSource.time >= AudioSource.clip.length || !AudioSource.isPlaying)) {
             if (AudioSource.loop)
             {
                 AudioSource.time = 0;
@@ -175,7 +180,7 @@ public class AudioUnit : MonoBehaviour {
 
     /// <summary>
     /// A source already at volume 0 with no pending clip change is removed at once, since there is
-    /// nothing to fade.
+    /// nothing to fade, unless it is being paused.
     /// </summary>
     public void Stop(float pFadeTime)
     {
@@ -191,7 +196,7 @@ public class AudioUnit : MonoBehaviour {
             _fadeOutFromVolume = 0;
         }
 
-        if (_fadeOutFromVolume == 0 && _changeToMusic == null)
+        if (_fadeOutFromVolume == 0 && _changeToMusic == null && !_pause)
         {
             Remove();
         }

@@ -45,7 +45,7 @@ public class CreditVinjett : MonoBehaviour {
 			}
 			else
 			{
-				this.alpha = this.startAlpha + this.tweenDelta * this.tweenTimeleft;
+				this.alpha = this.startAlpha + this.tweenDelta * (1 - this.tweenTimeleft / this.tweenDuration);
 			}
 		}
 

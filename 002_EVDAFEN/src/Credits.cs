@@ -159,10 +159,9 @@ public class Credits : MonoBehaviour {
         NamePrefab.Commit();
         NamePrefab.gameObject.SetActive(true);
 
-        // Takes alpha from any value at or below 1 down to 0 or less so the fade-in starts
-        // invisible.
-        ChangeAlpha(TitlePrefab, -1);
-        ChangeAlpha(NamePrefab, -1);
+        // Takes alpha to 0 from wherever the last fade left it, so the fade-in starts invisible.
+        ChangeAlpha(TitlePrefab, -TitlePrefab.color.a);
+        ChangeAlpha(NamePrefab, -NamePrefab.color.a);
 
         yield return StartCoroutine(FadeTextIn());
 

@@ -265,7 +265,7 @@ public class Cthulhu : Entity
 
     public void SpawnMegaShockwaveInverted(Vector3 p, bool inverse)
     {
-        var sw = ObjectPool.instance.GetObjectForType<Shockwave>().Play("Big", transform.position, 0.5f, 60);
+        var sw = ObjectPool.instance.GetObjectForType<Shockwave>().Play("Big", p, 0.5f, 60);
         if (inverse)
             sw.Inverse();
     }

@@ -350,8 +350,8 @@ public class CthulhuArm : Entity
             dontRenderBar(0);
             EVDAFEN.Audio.Play("diearm" + Random.value, dieSound);
         }
-        Vector3 diff = p3 - p2;
-        // Moves from the tip joint outward along the bar direction as the frame goes 0 to 16; the
+        Vector3 diff = p2 - p3;
+        // Moves from the tip joint along its bar to the next joint as the frame goes 0 to 16; the
         // later segments use the same 16-frame scale.
         float ranFactorPos = currExplosionFrame / 16;
         Vector3 randomPos = p3 + diff * ranFactorPos;

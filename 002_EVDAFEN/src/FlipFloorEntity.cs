@@ -3,7 +3,7 @@ using UnityEngine;
 public class FlipFloorEntity : Entity {
 	public tk2dSprite Sprite;
 
-  private int currentSpriteFrame = 7;
+  private int currentSpriteFrame = -2;
   
   public int startFrame;
 

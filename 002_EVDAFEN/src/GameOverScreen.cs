@@ -27,7 +27,7 @@ public class GameOverScreen : SimpleScreen {
 
         btn1.GetComponentInChildren<SimpleText>().SetStringID(_noID);
         btn1.GetComponentInChildren<SimpleButton>().ButtonUpEvent += (a) => {
-            if (EventMainMenu != null) EventMainMenu();
+            OnGotoMainMenu();
         };
 
         btn2.GetComponentInChildren<SimpleText>().SetStringID("CONTINUE");
@@ -68,6 +68,11 @@ public class GameOverScreen : SimpleScreen {
     }
 
     protected void ShowGainLivesScreen() {
+        // An earlier reward or no-ad game over hid these.
+        btn0.SetActive(true);
+        btn1.SetActive(true);
+        Description.gameObject.SetActive(true);
+        CountdownLabel.gameObject.SetActive(true);
         SetTitle("CONTINUE?");
         SetNo("MAIN MENU");
         SetYes("GET 3 LIVES!");

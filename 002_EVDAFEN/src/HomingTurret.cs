@@ -248,7 +248,7 @@ public class HomingTurret : Enemy
 		blt.rigidbody.velocity = hvelocity;
 		blt.transform.parent = transform.parent;
 		blt.transform.position = new Vector3(playerPosition.x, transform.position.y + 0.5f, playerPosition.y);		
-		blt.SetBulletSpeed(bulletspeed * factor);
+		blt.SetBulletSpeed(originalBulletSpeed * factor);
 		blt.PostInit();
 		EVDAFEN.Audio.Play("homingturretfire", turretFireSound, transform.position);
     }
@@ -323,7 +323,10 @@ public class HomingTurret : Enemy
 			// Death is only detected in this state, so a turret killed while sleeping or opening
 			// does not run its death transition.
 			if (isDead)
+			{
 				this.TransitToState(HomingTurretState.HOMINGTURRET_DEAD);
+				return;
+			}
 
             if (!stopturretFrameInc && turretFrame < 3)
             {

@@ -46,7 +46,7 @@ public class HomingTurretBullet : Entity
             if (wObject.collider != null && wObject.rigidbody != null && !wObject.collider.isTrigger && wObject.rigidbody.mass != 0f)            
             {
                 
-                Vector3 direction = transform.position - wObject.gameObject.transform.position;
+                Vector3 direction = wObject.gameObject.transform.position - transform.position;
                 direction = direction.normalized * (10 / wObject.gameObject.rigidbody.mass);
                 wObject.rigidbody.AddForce(direction);
             }
@@ -135,7 +135,7 @@ public class HomingTurretBullet : Entity
         if (!World.EntityWithinScreen(this))
             World.vessel.WaypointEnemy(this);
         float angle = Mathf.Atan2(rigidbody.velocity.z, rigidbody.velocity.x) - Mathf.PI / 2;
-        transform.localRotation = Quaternion.Euler(90, 0, angle);
+        transform.localRotation = Quaternion.Euler(90, 0, angle * Mathf.Rad2Deg);
 
         Vector3 direction = World.vessel.transform.position - transform.position;
 

@@ -572,7 +572,8 @@ public class ShieldMessage: SimpleText
 {
 	public void Play () {
 		// Shield-up notices return themselves to the pool after 3 seconds; the down notice stays
-		// until it is replaced or Reset is called.
+		// until it is replaced or Reset is called. A reused notice drops its earlier pending recycle.
+		CancelInvoke("Recycle");
 		Invoke("Recycle",3);
 	}
 	

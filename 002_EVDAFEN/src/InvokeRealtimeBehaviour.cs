@@ -14,7 +14,7 @@ public class InvokeRealtimeBehaviour : MonoBehaviour
 		Message = pMessage;
 		TargetScript = pTargetScript;
 
-		StopCoroutine("InvokeCoroutine");
+		StopAllCoroutines();
 		StartCoroutine(InvokeCoroutine(pMessage, pSeconds));
 	}
 
@@ -38,7 +38,7 @@ public class InvokeRealtimeBehaviour : MonoBehaviour
 
 	public void CancelInvokeRealtime()
 	{
-		StopCoroutine("InvokeCoroutine");
+		StopAllCoroutines();
 
 		Dispose();
 	}

@@ -66,6 +66,11 @@ public class LeaderboardScreen : MonoBehaviour {
 
   }
 
+  void Awake() {
+    // Set before any Start, since the view reads it in its own Start.
+    GfxLeaderboardView.GetComponent<LeaderboardView>().SetUseLargeView();
+  }
+
   void Start() {
     bool useExpert = UserSettings.I.expert;
       
@@ -102,13 +107,12 @@ public class LeaderboardScreen : MonoBehaviour {
 
     GfxTimePeriodFlipper.SetActive(false);
     
-    _leaderboardView.SetUseLargeView();
     // Feeds the list with the saved expert setting so the first list matches UserSettings before
     // any toggle is pressed.
     FeedLeaderboardList(useExpert);
   }
 
-  void OnDisable() {
+  void OnDestroy() {
     _leaderboardView.EventDifficultyChanged -= FeedLeaderboardList;
     _leaderboardView = null;
   }
@@ -129,18 +133,20 @@ public class LeaderboardScreen : MonoBehaviour {
   }
   
   private void HandleButtonUpEvent(SimpleButton source) {
-    StartCoroutine(LoadLevel("MainMenu"));
+    if(_isEnabled) {
+      StartCoroutine(LoadLevel("MainMenu"));
+    }
   }
   
   void Update() {
-    // _isEnabled stops repeated Escape presses from starting a second fade and load.
+    // _isEnabled stops repeated Escape or back presses from starting a second fade and load.
     if(_isEnabled && Input.GetKeyUp(KeyCode.Escape)) {
       StartCoroutine(LoadLevel("MainMenu"));
     }
   }
   
   private IEnumerator LoadLevel(string levelName) {
-    // Cleared first so Update ignores input during the half-second fade.
+    // Cleared first so input is ignored during the half-second fade.
     _isEnabled = false;
     fade.FadeOut();
     yield return new WaitForSeconds(0.5f);

@@ -23,8 +23,8 @@ public class LevelCircle : MonoBehaviour
   private float animationDirection = 0;
   public AnimationCurve InCurve;
   
-  void OnDisable() {
-    // The dictionary is dropped, so calling SelectLevel after disable would fail.
+  void OnDestroy() {
+    // The dictionary is dropped only with the circle, so SelectLevel still works after a disable.
     selected = null;
   }
   
@@ -167,10 +167,10 @@ public class LevelCircle : MonoBehaviour
     int minLevel = UserSettings.I.GetPackMinLevel(Pack);
     SetMaxLevel(UserSettings.I.GetMaxSelectableLevel(Pack), Pack);
     selected[selectedLevel].SetState(false);
-    // The clamped level picks the highlight, but the name text uses the raw pLevel.
+    // The clamped level picks both the highlight and the name text.
     selectedLevel = Clamp(pLevel, minLevel, maxLevel);
     selected[selectedLevel].SetState(true);
-    levelName.GetComponent<SimpleText>().SetText(LoadLevelScreen.GetLevelName(pLevel));
+    levelName.GetComponent<SimpleText>().SetText(LoadLevelScreen.GetLevelName(selectedLevel));
 
     // Selecting level 32 hides every child and shows only its own marker. Nothing here reactivates
     // the others.

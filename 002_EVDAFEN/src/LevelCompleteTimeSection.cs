@@ -16,7 +16,7 @@ public class LevelCompleteTimeSection : LevelCompleteSection {
         EventStar += OnStar;
     }
 
-    private void OnDisable() {
+    private void OnDestroy() {
         EventStar -= OnStar;
     }
 

@@ -81,7 +81,7 @@ public class LevelEP2Runtime : ILevelEP2
 		else
 		{
 			sourcePath = levelPath.Substring(0, levelPath.LastIndexOf("/"));
-			sourcePath = sourcePath.Substring(0, sourcePath.LastIndexOf("/"));
+			sourcePath = sourcePath.Substring(0, Mathf.Max(0, sourcePath.LastIndexOf("/")));
 		}
 		LevelNum = pLevelNum;
 		tilemaps = new List<TileMap>();
@@ -209,6 +209,7 @@ public class LevelEP2Runtime : ILevelEP2
 				yield return 0;
 			}
 		}
+		s.Close();
 		// Runs only after every type is read, so a type may inherit from one defined later in the
 		// file.
 		copyFromInheritedEntities();
@@ -332,6 +333,7 @@ public class LevelEP2Runtime : ILevelEP2
 				map.addTileCollisionInfo(tileCollision, tileIndex);
 			}
 		}
+		s.Close();
 	}
 
 	private TileCollisionInfo loadCollisionBox(TypeCollisionInfoType type, DataInputStream stream)
@@ -395,7 +397,10 @@ public class LevelEP2Runtime : ILevelEP2
 				if (entity.GetParameterInt("autochild") > 0)
 				{
 					Entity entity2 = CreateEntity((ushort)entity.GetParameterInt("autochild"), 0f, 0f, entity.transform);
-					entity2.transform.localPosition = new Vector3(entity.GetParameterFloat("autochild_offsetX"), entity.GetParameterFloat("autochild_relativelayer") * 5f, 0f - entity.GetParameterFloat("autochild_offsetY"));
+					if (entity2 != null)
+					{
+						entity2.transform.localPosition = new Vector3(entity.GetParameterFloat("autochild_offsetX"), entity.GetParameterFloat("autochild_relativelayer") * 5f, 0f - entity.GetParameterFloat("autochild_offsetY"));
+					}
 				}
 			}
 			if (yieldTime < Time.realtimeSinceStartup)
@@ -404,6 +409,7 @@ public class LevelEP2Runtime : ILevelEP2
 				yield return 0;
 			}
 		}
+		s.Close();
 	}
 
 	/// <summary>

@@ -17,15 +17,19 @@ public static class ListExtension
 	}
 
 	/// <summary>
-	/// Signal is passed by value, so += and -= change only this method's copy. The caller's
-	/// delegate never gets the handler.
+	/// Signal is passed by reference, so the caller's delegate gets the handler. It can't take
+	/// itself out of a ref parameter, so it stays attached and does nothing after its first call.
 	/// </summary>
-	public static void Once(this Action Signal, Action Callback)
+	public static void Once(ref Action Signal, Action Callback)
 	{
-		Action handler = null;
-		handler = delegate
+		bool fired = false;
+		Action handler = delegate
 		{
-			Signal -= handler;
+			if (fired)
+			{
+				return;
+			}
+			fired = true;
 			Callback();
 		};
 		Signal += handler;

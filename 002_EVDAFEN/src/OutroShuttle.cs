@@ -26,8 +26,9 @@ public class OutroShuttle : Entity
 	{
 		_transform = transform;
 	}
-	void OnDisable ()
+	protected override void OnDestroy ()
 	{
+		base.OnDestroy();
 		GfxShuttle = null;
 		GfxShuttleLeft = null;
 		GfxShuttleRight = null;

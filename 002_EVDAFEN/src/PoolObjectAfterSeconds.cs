@@ -14,7 +14,12 @@ public class PoolObjectAfterSeconds : MonoBehaviour {
 
 	void Update()
 	{
-		// Timed from Start; objects without an Entity component are never pooled.
+		// Timed from Start, or from the last frame spent in the pool once reused; objects without
+		// an Entity component are never pooled.
+		if (_entity != null && _entity.IsPooled)
+		{
+			_started = Time.time;
+		}
 		if (_started + secondsToLive < Time.time && _entity != null)
 		{
 			ObjectPool.instance.PoolObject(_entity);

@@ -53,6 +53,7 @@ public class SpheroAccelerometer : MonoBehaviour
     }
 
     private void OnSpheroConnected() {
+        SpheroDeviceMessenger.SharedInstance.NotificationReceived -= ReceiveNotificationMessage;
         SpheroDeviceMessenger.SharedInstance.NotificationReceived += ReceiveNotificationMessage;
         ObservingDataStreaming = true;
         TryConnect();
@@ -119,6 +120,7 @@ public class SpheroAccelerometer : MonoBehaviour
                 connectedSphero.SetBackLED((float)1.0);
                 connectedSphero.SetRGBLED((float)0.5, (float)0.5, (float)0.5);
                 //Provide a method to recieve async data from our Sphero.
+                SpheroDeviceMessenger.SharedInstance.AsyncDataReceived -= ReceiveAsyncMessage;
                 SpheroDeviceMessenger.SharedInstance.AsyncDataReceived += ReceiveAsyncMessage;
                 CheckForSpheroConnection = false;
             } else Log(" Enable streaming sphero Failed");

@@ -232,16 +232,14 @@ public class StandardVessel : Vessel {
 	}
 
 	public void RemovePlatform (Transform pPlatform) {
-		if (pPlatform == null) {
+		// An exit from a platform not recorded since the last Reset is ignored, so the counter
+		// never drops below zero.
+		if (pPlatform == null || _platforms == null || !_platforms.Contains(pPlatform)) {
 			return;
 		}
 		
-		// The counter drops even when the platform was never recorded, and an exit after Reset can
-		// push it below zero; the <= 0 check below then clears _platform.
 		_isOnMovingPlatform--;
 		
-		// _platforms is null after Reset until SetPlatform runs, so an exit with no prior enter
-		// fails here.
 		int index = _platforms.IndexOf(pPlatform);
 		if (index >= 0) {
 			_platforms.RemoveAt(index);
@@ -399,8 +397,8 @@ public class StandardVessel : Vessel {
 	}
 
 	public void UpdateMovement () {
-		// dieTimer 40 or higher means dying, respawning or despawning; input is ignored then.
-		if (_cameraTransform == null || dieTimer >= 40 || !canMove || IsInAir && !canMoveInAir) {
+		// dieTimer 0 or higher means dying, respawning or despawning; input is ignored then.
+		if (_cameraTransform == null || dieTimer >= 0 || !canMove || IsInAir && !canMoveInAir) {
 			return;
 		}
 		// Limits stick input to ±0.35 each axis; after x10 the largest step is 3.5 per axis.

@@ -26,10 +26,10 @@ public class StandardVesselCamera : GameCamera
         float m = CameraSize.CameraAspect;
         UseLookAhead = m > 0.8f;
 
-        // The margin scales with screen aspect: wider screens look further ahead horizontally.
-        // Camera.current must be non-null here.
-        aspectMargin.x = Camera.current.aspect*32.0f*m;
-        aspectMargin.y = (1f/Camera.current.aspect)*32.0f*m;
+        // The margin scales with the level camera's aspect: wider screens look further ahead
+        // horizontally.
+        aspectMargin.x = World.cameraFollow.camera.aspect*32.0f*m;
+        aspectMargin.y = (1f/World.cameraFollow.camera.aspect)*32.0f*m;
 	}
 
     public override void Reset()

@@ -384,8 +384,7 @@ public class StarfighterVesselEntity : Vessel
 
 	private void SpawnShockwave(Vector3 pPos)
 	{
-		// The pPos argument is ignored here. The effect always plays at the vessel's own position.
-		ObjectPool.instance.GetObjectForType<Shockwave>().Play("Big", transform.position, 0.5f, 12);
+		ObjectPool.instance.GetObjectForType<Shockwave>().Play("Big", pPos, 0.5f, 12);
 	}
 
 	private void SpawnShockwaveInverted(Vector3 pPos)

@@ -188,6 +188,7 @@ public class StopWatch
             UnityEngine.Debug.LogWarning("StopWatch.Stop() there is nothing in the RunningStack");
             return;
         }
+        Stop(CallStack[CallStack.Count - 1]);
     }
 
     [Conditional("ENABLE_PROFILER")]
@@ -198,14 +199,14 @@ public class StopWatch
             UnityEngine.Debug.LogWarning("StopWatch.Stop() can't find " + pName);
             return;
         }
+        Stop(Entries[pName]);
     }
 
-    [Conditional("ENABLE_PROFILER")]
     private void Stop(TimeEntry entry)
     {
         entry.End = UnityEngine.Time.realtimeSinceStartup;
         // A section that isn't on top stays on the stack.
-        if (CallStack[CallStack.Count - 1] == entry)
+        if (CallStack.Count > 0 && CallStack[CallStack.Count - 1] == entry)
         {
             CallStack.RemoveAt(CallStack.Count - 1);
         }

@@ -21,7 +21,7 @@ public class Timeline
 	/// Each node whose window contains time gets its progress from 0 to 1. For example, start 2,
 	/// end 4 and time 3 give 0.5. Overlapping nodes all fire.
 	/// </summary>
-	private void Update(float time)
+	public void Update(float time)
 	{
 		foreach(TimelineNode node in this.timeline)
 		{

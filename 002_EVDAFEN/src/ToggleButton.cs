@@ -80,7 +80,9 @@ public class ToggleButton : MonoBehaviour {
 	
 	public void SetToggle(bool on) {
 		_toogleValue = on;
-		sprite.spriteId = _toogleValue ? _buttonOnSpriteId : _buttonOffSpriteId;
+		if (sprite != null) {
+			sprite.spriteId = _toogleValue ? _buttonOnSpriteId : _buttonOffSpriteId;
+		}
 	}
 
 	/// <summary>

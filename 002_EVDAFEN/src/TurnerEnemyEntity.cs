@@ -43,10 +43,10 @@ public class TurnerEnemyEntity : ShooterEnemyEntity {
         }
         base.Update();
         
-		// This brings negative angles up to a non-negative equivalent before they are mapped onto
-		// the 16 direction frames.
-		float angleNeg = (angle < 0) ? (Mathf.Ceil(-angle / Mathf.PI * 2)) * Mathf.PI * 2 : 0;
-        float spriteAngle = (16f * (angle + (angleNeg % 2) * Mathf.PI)) / (Mathf.PI * 2);
+		// This brings negative angles up by whole turns to a non-negative equivalent, and wraps
+		// the angle into one turn, before it is mapped onto the 16 direction frames.
+		float angleNeg = (angle < 0) ? (Mathf.Ceil(-angle / (Mathf.PI * 2))) * Mathf.PI * 2 : 0;
+        float spriteAngle = (16f * ((angle + angleNeg) % (Mathf.PI * 2))) / (Mathf.PI * 2);
         // One full turn maps to sprites 0 to 15. The clamp catches values that fall just outside
         // that range.
         int spriteID = Mathf.Clamp((int)spriteAngle, 0, 15);

@@ -9,7 +9,7 @@ public class WordWrap {
 
 	/// <summary>
 	/// Breaks text into lines of at most width characters. A piece longer than width is cut into
-	/// chunks of width - 1. For example, width 5 turns "abcdefgh" into "abcd\nefgh".
+	/// chunks of width - 1 (1 at width 1). For example, width 5 turns "abcdefgh" into "abcd\nefgh".
 	/// </summary>
 	public static string Wrap(string str,int width) {
         // Split string by  chars, and keep the delimiters.
@@ -24,9 +24,10 @@ public class WordWrap {
 					actualLines.Append(NewLine);
 					actualLength = 0;
 				}
+				int chunk = Math.Max(width - 1, 1);
 				while (s.Length > width) {
-					actualLines.Append(s.Substring(0, width - 1));
-					s = s.Substring(width - 1);
+					actualLines.Append(s.Substring(0, chunk));
+					s = s.Substring(chunk);
 					actualLines.Append(NewLine);
 				}
 				// A whitespace piece becomes empty here, so a wrapped line never starts with a

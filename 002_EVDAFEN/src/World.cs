@@ -629,7 +629,7 @@ public class World : MonoBehaviour
     /// </summary>
     public static void LoadLevel(string levelName, float fadeTime)
     {
-        fade = _world.gameObject.AddComponent<CameraFade>();
+        CameraFade fade = _world.gameObject.AddComponent<CameraFade>();
         fade.SetScreenOverlayColor(new Color(0f, 0f, 0f, 0f));
         if (fade == null)
         {

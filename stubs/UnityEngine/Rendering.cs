@@ -182,17 +182,12 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The camera rendering now; between renders, the main camera or else the first enabled.
+        /// The camera rendering now: as in Unity outside a render callback, none (the stand-in
+        /// renders nothing).
         /// </summary>
         public static Camera current
         {
-            get
-            {
-                Camera m = main;
-                if (m != null) return m;
-                Camera[] all = allCameras;
-                return all.Length > 0 ? all[0] : null;
-            }
+            get { return null; }
         }
 
         public static Camera[] allCameras

@@ -101,7 +101,7 @@ namespace EVDAFEN
 					{
 						Authorized += callbackWrapper;
 					}
-					FacebookAndroid.reauthorizeWithReadPermissions(ReadPermissions);
+					FacebookAndroid.reauthorizeWithPublishPermissions(PublishPermissions, FacebookSessionDefaultAudience.FRIENDS);
 				}
 				else
 				{

@@ -339,7 +339,7 @@ namespace EVDAFEN
         /// </summary>
         private static void Play(string pID, AudioClip pClip, Vector3 pPosition, Transform pTransform, AudioUnit.AudioType pType = AudioUnit.AudioType.SoundEffect, bool pLoop = false)
         {
-            if (IsSoundEffectsMuted) return;
+            if (IsSoundEffectsMuted && pType == AudioUnit.AudioType.SoundEffect) return;
 
             // Repeats of an active Id are dropped, not restarted.
             if (IsSoundPlaying(pID)) return;	// Do not play the same audio multiple times

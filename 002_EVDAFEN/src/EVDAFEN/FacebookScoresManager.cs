@@ -157,6 +157,7 @@ namespace EVDAFEN
 					// Updated in place so other references to the entry, including _myself, see
 					// the new score.
 					previousEntry.HighestFloor = data.HighestFloor;
+					data = previousEntry;
 					gotScoreAlready = true;
 					break;
 				}
@@ -202,10 +203,10 @@ namespace EVDAFEN
 
 		public void ForceSubmitScore(int pHighestFloor)
 		{
-			if (_myself != null)
+			// -1 is below any floor, so the record check passes. Without the permission nothing is
+			// submitted, so the record is kept.
+			if (_myself != null && FacebookManager.Instance.HasPermission("publish_actions"))
 			{
-				// -1 is below any floor, so the record check passes. The permission and user
-				// checks still apply.
 				_myself.HighestFloor = -1;
 			}
 
@@ -253,6 +254,7 @@ namespace EVDAFEN
 						// Silently fail
 						Debug.LogWarning("Couldn't download profile picture for " + uid);
 					}
+					www.Dispose();
 				}
 
 				// Assign profile picture to right user

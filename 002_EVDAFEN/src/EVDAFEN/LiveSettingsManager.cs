@@ -134,13 +134,13 @@ namespace EVDAFEN
 			form.AddField("abid", ABTestManager.Instance.DeviceIdentifier);
 			form.AddField("s", 1);
 			UnityEngine.WWW www = new UnityEngine.WWW(BuildSettings.Current.ServerSettingsURL, form);
-			// On a network error or a bad signature the coroutine stops early, so the loaded
-			// callback is never called.
+			// On a network error or a bad signature the coroutine skips to the loaded callback,
+			// which is called with the stored settings.
 			yield return www;
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				UnityEngine.Debug.LogWarning("LiveSettings error: " + www.error);
-				yield break;
+				goto done;
 			}
 			if (!string.IsNullOrEmpty(www.text))
 			{
@@ -153,7 +153,7 @@ namespace EVDAFEN
 					if (parts.Length != 2)
 					{
 						UnityEngine.Debug.LogError("LiveSettings: Unexpected file format - missing separator");
-						yield break;
+						goto done;
 					}
 					string base64JsonString = parts[1];
 					string signature = parts[0];
@@ -162,7 +162,7 @@ namespace EVDAFEN
 					if (hashString != signature)
 					{
 						UnityEngine.Debug.LogError("LiveSettings: Signature check failed");
-						yield break;
+						goto done;
 					}
 					string jsonString = Encoding.UTF8.GetString(Convert.FromBase64String(base64JsonString));
 					JValue json = JValue.Decode(jsonString);
@@ -194,6 +194,7 @@ namespace EVDAFEN
 			{
 				UnityEngine.Debug.LogWarning("LiveSettings: Did not get a useful response from " + BuildSettings.Current.ServerSettingsURL);
 			}
+			done:
 			if (_loadedCallback != null)
 			{
 				_loadedCallback();
@@ -207,9 +208,8 @@ namespace EVDAFEN
 			if (!string.IsNullOrEmpty(@string))
 			{
 				JValue json = JValue.Decode(@string);
-				// If the stored text does not decode, json may be null and reading IsObject
-				// throws.
-				if (json.IsObject)
+				// Stored text that does not decode gives null and is ignored.
+				if (json != null && json.IsObject)
 				{
 					Serialize(new SimpleJSerializer(json, SimpleJSerializer.SerializationMode.Decode));
 				}
