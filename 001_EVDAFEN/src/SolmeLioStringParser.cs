@@ -18,8 +18,9 @@ public class SolmeLioStringParser
         {
             if (line.StartsWith("\""))
             {
-                // Only the first '=' splits, so a value may contain '='. Taking the text between the first two quotes also drops a trailing '\r'. A side
-                // without a quote throws IndexOutOfRangeException.
+                // Only the first '=' splits, so a value may contain '='. Taking the text between
+                // the first two quotes also drops a trailing '\r'. A side without a quote throws
+                // IndexOutOfRangeException.
                 string[] keyValPair = line.Split(new char[] {'='}, 2);
                 if (keyValPair.Length > 1)
                 {

@@ -68,7 +68,8 @@ public class LeaderboardScreen : MonoBehaviour {
 
   void Awake() {
     // Set before any Start, since the view reads it in its own Start.
-    GfxLeaderboardView.GetComponent<LeaderboardView>().SetUseLargeView();
+    _leaderboardView = GfxLeaderboardView.GetComponent<LeaderboardView>();
+    _leaderboardView.SetUseLargeView();
   }
 
   void Start() {
@@ -77,7 +78,6 @@ public class LeaderboardScreen : MonoBehaviour {
     fade = gameObject.AddComponent<CameraFade>();
     fade.FadeIn();
     
-    _leaderboardView = GfxLeaderboardView.GetComponent<LeaderboardView>();
     _leaderboardView.EventDifficultyChanged += FeedLeaderboardList;
 
     GfxGoBackButton.GetComponent<SimpleButton>().ButtonUpEvent += HandleButtonUpEvent;

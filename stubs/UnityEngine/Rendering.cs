@@ -181,15 +181,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>
-        /// The camera rendering now: as in Unity outside a render callback, none (the stand-in
-        /// renders nothing).
-        /// </summary>
-        public static Camera current
-        {
-            get { return null; }
-        }
-
         public static Camera[] allCameras
         {
             get
